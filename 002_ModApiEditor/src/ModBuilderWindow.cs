@@ -6,6 +6,7 @@ namespace ModApi.Editor
     using System.IO.Compression;
     using System.Linq;
     using System.Reflection;
+    using System.Xml.Linq;
     using Dorteria.ModTools.Core;
     using Dorteria.ModTools.Editor;
     using ModApi.Common;
@@ -298,7 +299,7 @@ namespace ModApi.Editor
             var modXmlElement = xml.Root.Element("Mod");
 
             // Define build architecture-agnostic sections of manifest.
-            modXmlElement.SetAttributeValue("buildGameVersion", Common.Game.Version);
+            modXmlElement.SetAttributeValue("buildGameVersion", ModApi.Common.Game.Version);
             modXmlElement.SetAttributeValue("buildUnityVersion", "2019.2.3f1");
             modXmlElement.SetAttributeValue("buildOperatingSystem", SystemInfo.operatingSystem);
 

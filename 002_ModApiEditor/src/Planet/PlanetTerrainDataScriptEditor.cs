@@ -1,6 +1,8 @@
 namespace ModApi.Editor.Planet
 {
+    using System.Linq;
     using ModApi.Planet;
+    using ModApi.Planet.Modifiers;
     using UnityEditor;
     using UnityEngine;
 
@@ -62,6 +64,30 @@ namespace ModApi.Editor.Planet
             EditorGUILayout.Space();
 
             this.serializedObject.ApplyModifiedProperties();
+
+            if (GUILayout.Button("Randomize"))
+            {
+                var ignoreList = target.RandomizationIgnoreList;
+                var modifiers = target.GetComponentsInChildren<PlanetModifier>();
+                for (var i = 0; i < modifiers.Length; ++i)
+                {
+                    PlanetModifier modifier = modifiers[i];
+                    // Modifiers that cannot randomise, or are in the ignore list, keep their
+                    // current values.
+                    if (modifier.SupportsRandomization && !ignoreList.Contains(modifier))
+                    {
+                        modifier.Randomize(target.RandomizationOptions);
+                    }
+                }
+
+                // The planet is regenerated only when a designer is open and has regeneration on
+                // randomize enabled.
+                ModApi.PlanetStudio.ICelestialBodyDesigner designer = ModApi.PlanetStudio.PlanetStudioBase.Instance.CelestialBodyDesigner;
+                if (designer != null && designer.RegenOnRandomize)
+                {
+                    designer.ViewCelestialBody(false, false).Log();
+                }
+            }
         }
 
         /// <inheritdoc />

@@ -262,7 +262,7 @@ namespace ModApi.Editor.Craft.Parts.Styles
             {
                 height += 6f + EditorGUIUtility.singleLineHeight * _dataKeys.count;
             }
-            height += 48f + (5 + EditorGUIUtility.singleLineHeight) * Math.Max(1, textures.arraySize);
+            height += 48f + (5 + EditorGUIUtility.singleLineHeight) * System.Math.Max(1, textures.arraySize);
 
             return height;
         }

@@ -60,6 +60,30 @@ namespace ModApi.Editor.Planet.Modifiers.VertexData
 
             EditorGUILayout.Space();
             EditorGUILayout.Space();
+
+            bool doRegen = false;
+            if (GUILayout.Button("Random Seed"))
+            {
+                vertexDataNoise.Randomize(ModApi.Planet.Modifiers.PlanetModifierRandomizationFlags.RandomSeed);
+                doRegen = true;
+            }
+
+            if (GUILayout.Button("Randomize"))
+            {
+                vertexDataNoise.Randomize(ModApi.Planet.Modifiers.PlanetModifierRandomizationFlags.All);
+                doRegen = true;
+            }
+
+            // Both buttons share one regen step, which only runs when a designer is open and has
+            // regeneration on randomize enabled.
+            if (doRegen)
+            {
+                ModApi.PlanetStudio.ICelestialBodyDesigner designer = ModApi.PlanetStudio.PlanetStudioBase.Instance.CelestialBodyDesigner;
+                if (designer != null && designer.RegenOnRandomize)
+                {
+                    designer.ViewCelestialBody(false, false).Log();
+                }
+            }
         }
 
         /// <inheritdoc />

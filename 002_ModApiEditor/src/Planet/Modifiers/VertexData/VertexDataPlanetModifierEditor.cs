@@ -37,6 +37,11 @@ namespace ModApi.Editor.Planet.Modifiers.VertexData
         private SerializedProperty _name;
 
         /// <summary>
+        /// The order property.
+        /// </summary>
+        private SerializedProperty _order;
+
+        /// <summary>
         /// The pass property.
         /// </summary>
         private SerializedProperty _pass;
@@ -144,6 +149,7 @@ namespace ModApi.Editor.Planet.Modifiers.VertexData
         {
             this.serializedObject.Update();
             EditorGUILayout.PropertyField(_name);
+            EditorGUILayout.PropertyField(_order);
 
             if (_pass != null)
             {
@@ -235,6 +241,7 @@ namespace ModApi.Editor.Planet.Modifiers.VertexData
             // Either property is null when the target has no serialized field of that name. The
             // rest of the editor checks _pass for null before using it.
             _name = this.serializedObject.FindProperty("_name");
+            _order = this.serializedObject.FindProperty("_order");
             _pass = this.serializedObject.FindProperty("_pass");
 
             _properties = new List<SerializedProperty>();

@@ -1,0 +1,45 @@
+// Stand-in for the game's main assembly (Assembly-CSharp): the stock Config part modifier, which every part has.
+namespace ModApi.Craft.Parts.Modifiers
+{
+    using System;
+    using ModApi.Craft.Parts;
+    using UnityEngine;
+
+    /// <summary>
+    /// The general settings of a part, written as &lt;Config category mass price sortOrder/&gt;.
+    /// </summary>
+    [Serializable]
+    public class ConfigData : PartModifierData<ConfigScript>
+    {
+        [SerializeField]
+        private string _category = string.Empty;
+
+        [SerializeField]
+        private float _mass = 1f;
+
+        [SerializeField]
+        private int _price = 100;
+
+        [SerializeField]
+        private int _sortOrder;
+    }
+
+    /// <summary>
+    /// The runtime behaviour of the Config modifier.
+    /// </summary>
+    public class ConfigScript : PartModifierScript<ConfigData>
+    {
+    }
+}
+
+namespace ModApi.Craft.Parts.Modifiers.EditorScripts
+{
+    using ModApi.Craft.Parts.Editor;
+
+    /// <summary>
+    /// Associates the Config modifier with a part type when defining parts in the editor.
+    /// </summary>
+    public sealed class ConfigEditorScript : PartModifierEditorScript<ConfigData>
+    {
+    }
+}
