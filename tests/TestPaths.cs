@@ -1,5 +1,9 @@
 using System;
 using System.IO;
+using Xunit;
+
+// Tests that call the editor code in this process change the working directory, so they run one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 namespace Tests
 {
@@ -19,6 +23,18 @@ namespace Tests
                 }
 
                 return dir.FullName;
+            }
+        }
+
+        /// <summary>
+        /// The built test mod's own script assembly (tests/ModScripts), for a project's Library/ScriptAssemblies/.
+        /// </summary>
+        public static string ModScriptsAssembly
+        {
+            get
+            {
+                var configuration = new DirectoryInfo(AppContext.BaseDirectory.TrimEnd(Path.DirectorySeparatorChar)).Parent.Name;
+                return Path.Combine(RepositoryRoot, "tests", "ModScripts", "bin", configuration, "net10.0", "TestModScripts.dll");
             }
         }
     }

@@ -18,8 +18,9 @@ namespace EditorHost
         const string Usage = @"usage: dotnet run --project example/EditorHost -- STEP...   (run in a Unity project folder)
 One run is one editor session; steps run in order:
   load                   load Library/ScriptAssemblies/*.dll, run [InitializeOnLoad] static constructors
-  menu ""<menu path>""     run the [MenuItem] method with that path
-  select <asset>[#child/path]   select an asset (or a child object of a prefab)
+  menu ""<menu path>""     run the [MenuItem] method with that path (a window it opens is drawn)
+  select <asset>[#child/path]   select an asset (or a child object of a prefab; a prefab open in Prefab Mode
+                         gives its stage's contents)
   window <TypeName>      open (GetWindow) and draw an EditorWindow
   inspect <asset>[#child/path]  select it and draw its inspector(s): the [CustomEditor] of the object or of each
                          component of a GameObject, else the default inspector
@@ -27,13 +28,14 @@ One run is one editor session; steps run in order:
   type ""<label>=<text>""  queue text for a text/number/vector/object field
   pick ""<label>=<option>"" queue a popup option, a dropdown's menu item or a reorderable list's element index
   answer <ok|cancel|path>  queue the answer to the next dialog or file panel
-  import <path>...       AssetDatabase.ImportAsset each path
+  import <path>...       AssetDatabase.ImportAsset each path, as one import batch
   show <asset>[#child]   print the object: serialized fields, children, components; meshes' counts
 Queued click/type/pick go to the window or inspector drawn last: it is drawn again (acting passes, then the printed
 pass) before the next non-input step or at the end of the run. If nothing was drawn yet, the next window/inspect
 step takes them. A label may be qualified by the heading above it (""Heading/Label"") or, for a serialized field,
 be its property path. After each step the editor is ticked (package requests, EditorApplication.update,
-delayCall) until idle: nothing pending and no update handler left, at most 200 ticks.
+delayCall) until idle: nothing pending and no update handler left, at most 200 ticks. The run ends by saving the
+project (changed assets are written), as the editor does when it quits.
 Each other step is echoed as ""> step args"". Exit code 1 when a step fails (unknown menu path, type or asset; an
 input no control took; an exception out of editor code), 2 (with this text) when there are no steps or a step is malformed.";
 
@@ -88,6 +90,9 @@ input no control took; an exception out of editor code), 2 (with this text) when
                 }
                 current = "end of run";
                 Flush(ref current);
+                // Closing the editor saves the project: changed assets are written (and imported) as Unity does on quit.
+                AssetDatabase.SaveAssets();
+                Tick();
                 if (EditorHostInput.HasPendingInput)
                     throw new StepFailed("no window or inspector was drawn to take the queued input");
                 var answers = EditorHostInput.TakeUnusedAnswers();
@@ -131,7 +136,16 @@ input no control took; an exception out of editor code), 2 (with this text) when
                     var method = EditorTypes().SelectMany(t => t.GetMethods(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
                         .FirstOrDefault(m => m.GetCustomAttributes<MenuItem>().Any(a => a.menuItem == value && !a.validate))
                         ?? throw new StepFailed("unknown menu path \"" + value + "\"");
+                    var open = EditorHostInput.OpenWindows();
                     method.Invoke(null, method.GetParameters().Select(p => p.ParameterType == typeof(MenuCommand) ? new MenuCommand(null) : null).ToArray());
+                    // A window the menu item opened is drawn, and takes the input that follows.
+                    var opened = EditorHostInput.OpenWindows().Except(open).LastOrDefault();
+                    if (opened != null)
+                    {
+                        Release();
+                        _window = opened;
+                        Draw();
+                    }
                     break;
                 case "select":
                     Selection.activeObject = Resolve(value);
@@ -151,11 +165,19 @@ input no control took; an exception out of editor code), 2 (with this text) when
                     Draw();
                     break;
                 case "import":
-                    foreach (string path in values)
+                    AssetDatabase.StartAssetEditing();
+                    try
                     {
-                        if (!File.Exists(path) && !Directory.Exists(path))
-                            throw new StepFailed("no such asset " + path);
-                        AssetDatabase.ImportAsset(path, ImportAssetOptions.ForceUpdate);
+                        foreach (string path in values)
+                        {
+                            if (!File.Exists(path) && !Directory.Exists(path))
+                                throw new StepFailed("no such asset " + path);
+                            AssetDatabase.ImportAsset(path, ImportAssetOptions.ForceUpdate);
+                        }
+                    }
+                    finally
+                    {
+                        AssetDatabase.StopAssetEditing();
                     }
                     break;
                 case "show":
@@ -228,7 +250,9 @@ input no control took; an exception out of editor code), 2 (with this text) when
         static Object Resolve(string value)
         {
             string[] parts = value.Split('#');
-            var obj = AssetDatabase.LoadAssetAtPath<Object>(parts[0]) ?? throw new StepFailed("no asset at " + parts[0]);
+            // A prefab open in Prefab Mode (AssetDatabase.OpenAsset) is edited in its stage: its path names the stage's contents.
+            var stage = UnityEditor.Experimental.SceneManagement.PrefabStageUtility.GetCurrentPrefabStage();
+            var obj = (stage?.assetPath == parts[0] ? stage.prefabContentsRoot : null) ?? AssetDatabase.LoadAssetAtPath<Object>(parts[0]) ?? throw new StepFailed("no asset at " + parts[0]);
             if (parts.Length == 1)
                 return obj;
             var transform = (obj as GameObject)?.transform ?? throw new StepFailed(parts[0] + " is not a GameObject");
@@ -248,6 +272,10 @@ input no control took; an exception out of editor code), 2 (with this text) when
                     var uvs = new List<Vector4>();
                     var counts = Enumerable.Range(0, 2).Select(c => { mesh.GetUVs(c, uvs); return $"uv{c} {uvs.Count}"; });
                     Line(depth, $"Mesh {mesh.name}: {mesh.vertexCount} vertices, {string.Join(", ", counts)}, {mesh.subMeshCount} submeshes");
+                    for (int s = 0; s < mesh.subMeshCount; s++)
+                        Line(depth + 1, $"submesh {s}: " + string.Join(" ", mesh.GetTriangles(s).Take(48)) + (mesh.GetTriangles(s).Length > 48 ? " ..." : ""));
+                    mesh.GetUVs(0, uvs);
+                    Line(depth + 1, "uv0: " + string.Join(" ", uvs.Take(16)) + (uvs.Count > 16 ? " ..." : ""));
                     return;
                 case TextAsset text:
                     Line(depth, $"TextAsset {text.name} ({text.text.Length} chars)");
@@ -256,6 +284,9 @@ input no control took; an exception out of editor code), 2 (with this text) when
                     return;
                 case Texture2D texture:
                     Line(depth, $"Texture2D {texture.name}: {texture.width}x{texture.height}");
+                    if (AssetImporter.GetAtPath(AssetDatabase.GetAssetPath(texture)) is TextureImporter ti)
+                        Line(depth + 1, $"importer: {ti.textureType}, sRGB {ti.sRGBTexture}, readable {ti.isReadable}, mipmaps {ti.mipmapEnabled}, max size {ti.maxTextureSize}, "
+                            + $"{ti.textureCompression}, alpha {ti.alphaSource}, convert to normal map {ti.convertToNormalmap}");
                     return;
                 case GameObject go:
                     Line(depth, $"GameObject {go.name}" + (path == null ? "" : " (" + path + ")"));
@@ -298,6 +329,7 @@ input no control took; an exception out of editor code), 2 (with this text) when
                 SerializedPropertyType.Vector2 => p.vector2Value.ToString(),
                 SerializedPropertyType.Vector3 => p.vector3Value.ToString(),
                 SerializedPropertyType.Vector4 => p.vector4Value.ToString(),
+                SerializedPropertyType.Quaternion => "euler " + p.quaternionValue.eulerAngles,
                 SerializedPropertyType.Generic => null,
                 _ => "(" + p.type + ")",
             };

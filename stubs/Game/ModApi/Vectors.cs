@@ -58,4 +58,5 @@ public struct Quaterniond
     public double z;
     public double w;
 
-    public Quaterniond(double x, double y, double z, double w) { this.x = x; this.y = y; this.z = z; this.w = w; }}
+    public Quaterniond(double x, double y, double z, double w) { this.x = x; this.y = y; this.z = z; this.w = w; }
+}

@@ -75,8 +75,8 @@ internal static class SerializationRules
 
 internal static class ObjectCloner
 {
-    /// Copies a GameObject tree (into an existing root if given, whose children and components are replaced);
-    /// references to objects inside the tree point to their copies.
+    /// Copies a GameObject tree (into an existing root if given, whose children are replaced and whose components are
+    /// overwritten or replaced); references to objects inside the tree point to their copies.
     internal static GameObject CloneTree(GameObject source, GameObject into, out Dictionary<Object, Object> map)
     {
         map = new Dictionary<Object, Object>(ReferenceEqualityComparer.Instance);
@@ -87,7 +87,19 @@ internal static class ObjectCloner
                 child.gameObject.OnDestroyObject();
             }
 
-            foreach (Component c in into._components.Where(c => !(c is Transform)).ToList())
+            // The root's components of the same type (in order) are kept and overwritten, as Unity keeps an asset's
+            // objects when it is saved over, so references to them (an inspector's target) stay alive.
+            List<Component> old = into._components.Where(c => !(c is Transform)).ToList();
+            foreach (Component c in source.Alive.Where(c => !(c is Transform)))
+            {
+                Component same = old.FirstOrDefault(o => o.GetType() == c.GetType());
+                if (same != null && old.Remove(same))
+                {
+                    map[c] = same;
+                }
+            }
+
+            foreach (Component c in old)
             {
                 c.OnDestroyObject();
             }
@@ -127,7 +139,10 @@ internal static class ObjectCloner
         map[src.transform] = dst.transform;
         foreach (Component c in src.Alive.Where(c => !(c is Transform)))
         {
-            map[c] = AddRaw(dst, c.GetType());
+            if (!map.ContainsKey(c))
+            {
+                map[c] = AddRaw(dst, c.GetType());
+            }
         }
 
         foreach (Transform child in src.transform)

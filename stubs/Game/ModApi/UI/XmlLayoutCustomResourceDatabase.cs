@@ -54,8 +54,12 @@ namespace UI.Xml
                 found.AddRange(this.entries.Where(x => found.All(y => y.path != x.path)));
             }
 
-            this.entries = found.OrderBy(x => x.path, StringComparer.Ordinal).ToList();
-            EditorUtility.SetDirty(this);
+            found = found.OrderBy(x => x.path, StringComparer.Ordinal).ToList();
+            if (found.Count != this.entries.Count || found.Zip(this.entries, (a, b) => a.path != b.path || a.resource != b.resource).Any(x => x))
+            {
+                this.entries = found;
+                EditorUtility.SetDirty(this);
+            }
         }
 
         private void OnValidate()

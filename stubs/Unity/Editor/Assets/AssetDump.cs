@@ -370,6 +370,11 @@ internal static class AssetDump
                     Debug.LogWarning($"Could not read field {f.Name} of {target.GetType().Name}: {e.Message}");
                 }
             }
+            else if (f.GetValue(target) == null)
+            {
+                // As in Unity, a serialized string or list missing from the file is empty, not null.
+                f.SetValue(target, ReadValue(null, f.FieldType, c));
+            }
         }
     }
 

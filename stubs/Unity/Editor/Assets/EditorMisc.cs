@@ -68,7 +68,13 @@ namespace UnityEditor
     /// Actions happen at once; no undo history is kept.
     public static class Undo
     {
-        public static T AddComponent<T>(GameObject gameObject) where T : Component => gameObject.AddComponent<T>();
+        /// Adds the component and marks the object changed (an asset's object is then written by SaveAssets).
+        public static T AddComponent<T>(GameObject gameObject) where T : Component
+        {
+            T component = gameObject.AddComponent<T>();
+            EditorUtility.SetDirty(gameObject);
+            return component;
+        }
     }
 
     /// The console (found by reflection by the editor code).

@@ -97,7 +97,10 @@ public class SerializedProperty : IEnumerable
     public int depth => _segs.Count - 1;
     private string Last => _segs.LastOrDefault() ?? string.Empty;
     public string name => this.Last == "Array.size" ? "size" : this.Last.StartsWith("Array.data[") ? this.Last.Substring(6) : this.Last;
-    public string displayName => this.Last == "Array.size" ? "Size" : this.Last.StartsWith("Array.data[") ? "Element " + Index(this.Last) : Nicify(this.Last);
+    /// An array element of a class whose first serialized field is a non-empty string is named by that string, as in Unity.
+    public string displayName => this.Last == "Array.size" ? "Size" : this.Last.StartsWith("Array.data[") ? this.ElementName ?? "Element " + Index(this.Last) : Nicify(this.Last);
+    private string ElementName => this.value is object v && SerializationRules.IsGeneric(v.GetType()) && SerializationRules.Fields(v.GetType()).FirstOrDefault() is FieldInfo f
+        && f.FieldType == typeof(string) && f.GetValue(v) is string s && s.Length > 0 ? s : null;
     public string tooltip => (this.Last.StartsWith("Array.") ? null : this.fieldInfo?.GetCustomAttribute<TooltipAttribute>(true)?.tooltip) ?? string.Empty;
     public bool isArray => this.valueType != null && SerializationRules.ElementType(this.valueType) != null;
 
@@ -197,6 +200,7 @@ public class SerializedProperty : IEnumerable
     public Vector2 vector2Value { get => (Vector2)this.value; set => this.value = value; }
     public Vector3 vector3Value { get => (Vector3)this.value; set => this.value = value; }
     public Vector4 vector4Value { get => (Vector4)this.value; set => this.value = value; }
+    public Quaternion quaternionValue => (Quaternion)this.value;
 
     public Object objectReferenceValue
     {

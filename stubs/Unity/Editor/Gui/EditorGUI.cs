@@ -191,7 +191,14 @@ namespace UnityEditor
             return Controls.Text(Imgui.Resolve(label.text), text);
         }
 
-        public static int Popup(int selectedIndex, string[] displayedOptions, params GUILayoutOption[] options) => Popup("", selectedIndex, displayedOptions, options);
+        /// <summary>An unlabeled popup answers to the label drawn before it (or the heading), and to its selected option's text.</summary>
+        public static int Popup(int selectedIndex, string[] displayedOptions, params GUILayoutOption[] options)
+        {
+            Imgui.NextRect(18f, options);
+            string key = selectedIndex >= 0 && selectedIndex < (displayedOptions?.Length ?? 0) ? displayedOptions[selectedIndex] : null;
+            return Controls.Popup(Imgui.Resolve(""), selectedIndex, displayedOptions, key);
+        }
+
         public static int Popup(GUIContent label, int selectedIndex, GUIContent[] displayedOptions, params GUILayoutOption[] options) =>
             Popup(label.text, selectedIndex, Array.ConvertAll(displayedOptions, c => c.text), options);
 

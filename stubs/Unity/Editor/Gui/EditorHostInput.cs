@@ -38,6 +38,9 @@ namespace UnityEditor
         /// <summary>The answer to the next dialog or file panel: "ok", "cancel" ("alt" for three-button dialogs), or a path.</summary>
         public static void QueueAnswer(string answer) => Imgui.Answers.Add(answer);
 
+        /// <summary>The windows open now, in the order they were opened.</summary>
+        public static EditorWindow[] OpenWindows() => EditorWindow.Open.ToArray();
+
         /// <summary>True while clicks, texts or picks wait for a drawing.</summary>
         public static bool HasPendingInput => Imgui.Queue.Count > 0;
 

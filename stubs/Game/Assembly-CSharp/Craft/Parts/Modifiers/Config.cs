@@ -3,6 +3,7 @@ namespace ModApi.Craft.Parts.Modifiers
 {
     using System;
     using ModApi.Craft.Parts;
+    using ModApi.Craft.Parts.Editor.Attributes;
     using UnityEngine;
 
     /// <summary>
@@ -15,9 +16,11 @@ namespace ModApi.Craft.Parts.Modifiers
         private string _category = string.Empty;
 
         [SerializeField]
+        [UnityInspectorPart(10, Label = "Mass (t)")]
         private float _mass = 1f;
 
         [SerializeField]
+        [UnityInspectorPart(-1, Space = 1, Header = "Cost", HeaderTooltip = "What the part costs.")]
         private int _price = 100;
 
         [SerializeField]
