@@ -6,8 +6,6 @@ public struct Vector2d
 {
     public double x;
     public double y;
-
-    public Vector2d(double x, double y) { this.x = x; this.y = y; }
 }
 
 [Serializable]
@@ -15,8 +13,6 @@ public struct Vector2i
 {
     public int x;
     public int y;
-
-    public Vector2i(int x, int y) { this.x = x; this.y = y; }
 }
 
 [Serializable]
@@ -25,8 +21,6 @@ public struct Vector3d
     public double x;
     public double y;
     public double z;
-
-    public Vector3d(double x, double y, double z) { this.x = x; this.y = y; this.z = z; }
 }
 
 [Serializable]
@@ -35,8 +29,6 @@ public struct Vector3i
     public int x;
     public int y;
     public int z;
-
-    public Vector3i(int x, int y, int z) { this.x = x; this.y = y; this.z = z; }
 }
 
 [Serializable]
@@ -46,8 +38,6 @@ public struct Vector4d
     public double y;
     public double z;
     public double w;
-
-    public Vector4d(double x, double y, double z, double w) { this.x = x; this.y = y; this.z = z; this.w = w; }
 }
 
 [Serializable]
@@ -57,6 +47,4 @@ public struct Quaterniond
     public double y;
     public double z;
     public double w;
-
-    public Quaterniond(double x, double y, double z, double w) { this.x = x; this.y = y; this.z = z; this.w = w; }
 }

@@ -11,15 +11,12 @@ namespace UnityEngine
 {
     public enum FilterMode
     {
-        Point,
-        Bilinear,
-        Trilinear,
+        Bilinear = 1,
     }
 
     public enum TextureWrapMode
     {
         Repeat,
-        Clamp,
     }
 
     public enum TextureFormat
@@ -32,7 +29,6 @@ namespace UnityEngine
         internal byte[] _bytes = new byte[0];
 
         public string text => Encoding.UTF8.GetString(_bytes).TrimStart('\uFEFF');
-        public byte[] bytes => _bytes;
 
         public override string ToString() => this.text;
     }
@@ -67,10 +63,6 @@ namespace UnityEngine
             }
 
             Array.Copy(colors, _pixels, colors.Length);
-        }
-
-        public void Apply()
-        {
         }
 
         /// Decodes a PNG (BigGustave) and takes its size; other data (JPG, BMP: no decoder here) returns false.
@@ -221,8 +213,6 @@ namespace UnityEngine.Rendering
         Direct3D11 = 2,
         OpenGLES3 = 11,
         Metal = 16,
-        OpenGLCore = 17,
-        Direct3D12 = 18,
         Vulkan = 21,
     }
 

@@ -17,7 +17,6 @@ public sealed class HideInInspector : Attribute
 [AttributeUsage(AttributeTargets.Field, Inherited = true)]
 public abstract class PropertyAttribute : Attribute
 {
-    public int order { get; set; }
 }
 
 [AttributeUsage(AttributeTargets.Field, Inherited = true)]

@@ -21,7 +21,6 @@ public static class Debug
     public static void LogError(object message, Object context) => Write("Error: ", message, context);
     public static void LogErrorFormat(string format, params object[] args) => Write("Error: ", string.Format(format, args), null);
     public static void LogException(Exception exception) => Write("Error: ", exception, null);
-    public static void LogException(Exception exception, Object context) => Write("Error: ", exception, context);
 
     private static void Write(string prefix, object message, Object context)
     {

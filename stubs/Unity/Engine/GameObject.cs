@@ -82,23 +82,6 @@ namespace UnityEngine
             }
         }
 
-        /// An active object of the open scene by name, or by path from a root ("Root/Child").
-        public static GameObject Find(string name)
-        {
-            foreach (GameObject root in SceneData.Active.Roots.Where(r => r.activeInHierarchy))
-            {
-                Transform found = root.name == name ? root.transform
-                    : name.StartsWith(root.name + "/") ? root.transform.Find(name.Substring(root.name.Length + 1))
-                    : root.GetComponentsInChildren<Transform>().FirstOrDefault(t => t.name == name);
-                if (found != null && found.gameObject.activeInHierarchy)
-                {
-                    return found.gameObject;
-                }
-            }
-
-            return null;
-        }
-
         internal override void OnDestroyObject()
         {
             foreach (Transform child in this.transform)
@@ -173,8 +156,6 @@ namespace UnityEngine
                 this.rotation = Quaternion.LookRotation(dir, worldUp);
             }
         }
-
-        public void SetParent(Transform p) => this.SetParent(p, true);
 
         /// With worldPositionStays the world position and rotation are kept, else the local ones.
         public void SetParent(Transform p, bool worldPositionStays)
@@ -279,7 +260,6 @@ namespace UnityEngine.SceneManagement
 
         internal Scene(SceneData data) => _data = data;
 
-        public bool IsValid() => _data != null && !_data.IsAsset;
         public GameObject[] GetRootGameObjects() => _data?.Roots.ToArray() ?? new GameObject[0];
     }
 }

@@ -38,10 +38,6 @@ public struct Vector3
     public static Vector3 operator *(Vector3 a, float d) => new Vector3(a.x * d, a.y * d, a.z * d);
     public static Vector3 operator *(float d, Vector3 a) => a * d;
     public static Vector3 operator /(Vector3 a, float d) => new Vector3(a.x / d, a.y / d, a.z / d);
-    public static bool operator ==(Vector3 a, Vector3 b) => (a - b).magnitude < 1e-5f;
-    public static bool operator !=(Vector3 a, Vector3 b) => !(a == b);
-    public override bool Equals(object o) => o is Vector3 v && v.x.Equals(x) && v.y.Equals(y) && v.z.Equals(z);
-    public override int GetHashCode() => HashCode.Combine(x, y, z);
     public override string ToString() => this.ToString("F2");
     public string ToString(string f) => $"({Vector2.F(x, f)}, {Vector2.F(y, f)}, {Vector2.F(z, f)})";
 }
@@ -159,10 +155,6 @@ public struct Color
     public float r, g, b, a;
 
     public Color(float r, float g, float b, float a) => (this.r, this.g, this.b, this.a) = (r, g, b, a);
-
-    public Color(float r, float g, float b) : this(r, g, b, 1)
-    {
-    }
 
     public static Color white => new Color(1, 1, 1, 1);
     public float grayscale => 0.299f * r + 0.587f * g + 0.114f * b;

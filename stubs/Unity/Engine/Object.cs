@@ -8,7 +8,6 @@ using System.Reflection;
 
 namespace UnityEngine;
 
-#pragma warning disable CS0660, CS0661
 public class Object
 {
     internal static readonly List<WeakReference<Object>> Live = new List<WeakReference<Object>>();
@@ -33,8 +32,6 @@ public class Object
     public static bool operator ==(Object a, Object b) => IsNull(a) || IsNull(b) ? IsNull(a) && IsNull(b) : ReferenceEquals(a, b);
 
     public static bool operator !=(Object a, Object b) => !(a == b);
-
-    public static implicit operator bool(Object o) => !IsNull(o);
 
     internal static bool IsNull(Object o) => ReferenceEquals(o, null) || o._destroyed;
 
@@ -86,7 +83,6 @@ public class Object
         return false;
     }
 }
-#pragma warning restore CS0660, CS0661
 
 public class Component : Object
 {

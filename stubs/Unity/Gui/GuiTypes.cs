@@ -32,7 +32,7 @@ namespace UnityEngine
         public string tooltip { get; set; }
     }
 
-    public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
+    public enum TextAnchor { UpperLeft, MiddleRight = 5 }
 
     public class GUIStyle
     {
@@ -48,9 +48,9 @@ namespace UnityEngine
         internal GUILayoutOption(float width) => Width = width;
     }
 
-    public enum EventType { MouseDown = 0, Repaint = 7, Layout = 8 }
+    public enum EventType { Repaint = 7, Layout = 8 }
 
-    public enum FocusType { Keyboard = 1, Passive = 2 }
+    public enum FocusType { Keyboard = 1 }
 
     /// <summary>The event of the GUI pass: Layout while the host's input is acted on, Repaint while the screen is printed.</summary>
     public class Event

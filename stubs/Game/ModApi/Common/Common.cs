@@ -2,7 +2,6 @@
 namespace ModApi.Common
 {
     using System;
-    using ModApi.Core;
 
     /// <summary>
     /// A serializable range of two floats.
@@ -21,20 +20,10 @@ namespace ModApi.Common
     }
 
     /// <summary>
-    /// The running game (used by the generated mod scripts and the mod manifest).
+    /// The running game (used by the mod manifest).
     /// </summary>
     public class Game
     {
-        private static Game _instance;
-
-        /// <summary>
-        /// Gets the game instance.
-        /// </summary>
-        public static Game Instance
-        {
-            get { return _instance ?? (_instance = new Game()); }
-        }
-
         /// <summary>
         /// Gets the version of the game the mod is built against.
         /// </summary>
@@ -42,11 +31,6 @@ namespace ModApi.Common
         {
             get { return typeof(Game).Assembly.GetName().Version.ToString(); }
         }
-
-        /// <summary>
-        /// Gets the game settings.
-        /// </summary>
-        public GameSettings Settings { get; } = new GameSettings();
     }
 }
 
@@ -80,94 +64,10 @@ namespace ModApi.Common.Attributes
 
 namespace ModApi.Core
 {
-    using ModApi.Settings.Core;
-
     /// <summary>
-    /// The game's settings, including the categories registered by mods.
+    /// The game's settings.
     /// </summary>
     public class GameSettings
     {
-        public SettingsCategoryCollection ModSettings { get; } = new SettingsCategoryCollection();
-    }
-}
-
-namespace ModApi.Settings.Core
-{
-    using System;
-    using System.Collections.Generic;
-
-    /// <summary>
-    /// A named group of settings; one instance per category type.
-    /// </summary>
-    public abstract class SettingsCategory<T> where T : SettingsCategory<T>
-    {
-        protected SettingsCategory(string categoryName)
-        {
-            this.CategoryName = categoryName;
-        }
-
-        public string CategoryName { get; }
-
-        internal void Initialize()
-        {
-            this.InitializeSettings();
-        }
-
-        protected abstract void InitializeSettings();
-    }
-
-    /// <summary>
-    /// The settings categories, created and initialized on first request.
-    /// </summary>
-    public class SettingsCategoryCollection
-    {
-        private readonly Dictionary<Type, object> _categories = new Dictionary<Type, object>();
-
-        public T GetCategory<T>() where T : SettingsCategory<T>
-        {
-            if (!this._categories.TryGetValue(typeof(T), out object category))
-            {
-                var created = (T)Activator.CreateInstance(typeof(T), true);
-                created.Initialize();
-                this._categories[typeof(T)] = category = created;
-            }
-
-            return (T)category;
-        }
-    }
-}
-
-namespace ModApi.Mods
-{
-    using System;
-    using System.Collections.Generic;
-
-    /// <summary>
-    /// Base class of a mod's main class; one instance per mod type.
-    /// </summary>
-    public abstract class GameMod
-    {
-        private static readonly Dictionary<Type, GameMod> _instances = new Dictionary<Type, GameMod>();
-
-        protected GameMod()
-        {
-            _instances[this.GetType()] = this;
-        }
-
-        protected static T GetModInstance<T>() where T : GameMod
-        {
-            return _instances.TryGetValue(typeof(T), out GameMod mod) ? (T)mod : (T)Activator.CreateInstance(typeof(T), true);
-        }
-    }
-}
-
-namespace ModApi.GameLoop.Interfaces
-{
-    /// <summary>
-    /// Implemented by part modifier scripts that update once per frame.
-    /// </summary>
-    public interface IFrameUpdate
-    {
-        void FrameUpdate(float deltaTime);
     }
 }

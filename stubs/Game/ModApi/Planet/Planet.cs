@@ -119,31 +119,4 @@ namespace ModApi.Planet
             public double OrbitRadius;
         }
     }
-
-    /// <summary>
-    /// The input of a vertex data modifier for one vertex.
-    /// </summary>
-    public class PlanetVertexDataInput
-    {
-        public Vector3d Position;
-        public double Height;
-    }
-
-    /// <summary>
-    /// The vertex data of a planet vertex, updated by the vertex data modifiers.
-    /// </summary>
-    public class PlanetVertexData
-    {
-        public double Height;
-        public Color Color;
-        public float[] Data = new float[4];
-    }
-
-    /// <summary>
-    /// The biome-specific vertex data of a planet vertex.
-    /// </summary>
-    public class PlanetBiomeVertexData : PlanetVertexData
-    {
-        public float BiomeWeight;
-    }
 }

@@ -27,9 +27,9 @@ namespace ModApi.PlanetStudio
         public static PlanetStudioBase Instance { get; } = new PlanetStudioBase();
 
         /// <summary>
-        /// Gets or sets the open designer; null when none is open.
+        /// Gets the open designer; null when none is open.
         /// </summary>
-        public ICelestialBodyDesigner CelestialBodyDesigner { get; set; } = new DefaultCelestialBodyDesigner();
+        public ICelestialBodyDesigner CelestialBodyDesigner { get; } = new DefaultCelestialBodyDesigner();
     }
 
     /// <summary>
@@ -37,7 +37,7 @@ namespace ModApi.PlanetStudio
     /// </summary>
     public class DefaultCelestialBodyDesigner : ICelestialBodyDesigner
     {
-        public bool RegenOnRandomize { get; set; } = true;
+        public bool RegenOnRandomize { get; } = true;
 
         /// <summary>
         /// Gets the number of regenerations so far.

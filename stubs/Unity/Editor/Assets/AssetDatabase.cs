@@ -24,8 +24,6 @@ public enum ImportAssetOptions
 
 public enum ForceReserializeAssetsOptions
 {
-    ReserializeAssets = 1,
-    ReserializeMetadata = 2,
     ReserializeAssetsAndMetadata = 3,
 }
 
@@ -436,34 +434,6 @@ public static class AssetDatabase
         || e.Main is Material || e.Path.StartsWith("ProjectSettings/", StringComparison.OrdinalIgnoreCase));
 
     internal static void Stamp(string path) => S.Stamps[path] = File.Exists(path) ? File.GetLastWriteTimeUtc(path) : DateTime.MinValue;
-
-    public static bool DeleteAsset(string path)
-    {
-        path = Normalize(path);
-        if (!Exists(path))
-        {
-            return false;
-        }
-
-        S.Deleted.AddRange(Directory.Exists(path) ? ScanFiles(path).Append(path) : new[] { path });
-        foreach (Entry e in S.Entries.Values.Where(e => e.Path.Equals(path, StringComparison.OrdinalIgnoreCase) || e.Path.StartsWith(path + "/", StringComparison.OrdinalIgnoreCase)).ToList())
-        {
-            Unregister(e);
-            e.Subs.Prepend(e.Main).Where(o => o != null).ToList().ForEach(o => o._destroyed = true);
-        }
-
-        if (Directory.Exists(path))
-        {
-            Directory.Delete(path, true);
-        }
-
-        File.Delete(path);
-        File.Delete(path + ".meta");
-        S.Stamps.Remove(path);
-        S.Importers.Remove(path);
-        Flush();
-        return true;
-    }
 
     /// Rewrites the dumps of assets held in memory.
     public static void ForceReserializeAssets(IEnumerable<string> assetPaths, ForceReserializeAssetsOptions options)

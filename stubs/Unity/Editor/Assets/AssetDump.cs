@@ -8,7 +8,6 @@ using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
-using System.Text;
 using System.Text.Json;
 using System.Text.Json.Nodes;
 using UnityEngine;
@@ -293,11 +292,6 @@ internal static class AssetDump
     }
 
     /// Builds a tree from its dump: objects first, then fields (so references inside the tree resolve).
-    internal static GameObject ReadTree(JsonObject rootJson, SceneData scene)
-    {
-        return ReadTree(rootJson, new Ctx(), scene);
-    }
-
     private static GameObject ReadTree(JsonObject rootJson, Ctx c, SceneData scene)
     {
         var pending = new List<(Object, JsonObject)>();

@@ -138,7 +138,6 @@ namespace UnityEditor
                     }
                 }
 
-                manifest._bundles = manifest._bundles.Append(build.assetBundleName).ToArray();
             }
 
             return manifest;
@@ -157,8 +156,5 @@ namespace UnityEngine
 {
     public class AssetBundleManifest : Object
     {
-        internal string[] _bundles = new string[0];
-
-        public string[] GetAllAssetBundles() => _bundles.ToArray();
     }
 }

@@ -34,7 +34,6 @@ public enum TextureImporterAlphaSource
 
 public enum TextureImporterCompression
 {
-    Uncompressed = 0,
     Compressed = 1,
     CompressedHQ = 2,
 }

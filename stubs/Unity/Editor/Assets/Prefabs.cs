@@ -5,7 +5,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using UnityEditor.Experimental.SceneManagement;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Object = UnityEngine.Object;
@@ -15,7 +14,6 @@ namespace UnityEditor
     public enum InteractionMode
     {
         AutomatedAction,
-        UserAction,
     }
 
     public static class PrefabUtility

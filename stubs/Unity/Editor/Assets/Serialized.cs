@@ -94,7 +94,6 @@ public class SerializedProperty : IEnumerable
 
     public SerializedObject serializedObject { get; }
     public string propertyPath => string.Join(".", _segs);
-    public int depth => _segs.Count - 1;
     private string Last => _segs.LastOrDefault() ?? string.Empty;
     public string name => this.Last == "Array.size" ? "size" : this.Last.StartsWith("Array.data[") ? this.Last.Substring(6) : this.Last;
     /// An array element of a class whose first serialized field is a non-empty string is named by that string, as in Unity.
@@ -194,7 +193,6 @@ public class SerializedProperty : IEnumerable
     public int intValue { get => Convert.ToInt32(this.value); set => this.SetConverted(value); }
     public bool boolValue { get => Convert.ToBoolean(this.value); set => this.SetConverted(value); }
     public float floatValue { get => Convert.ToSingle(this.value); set => this.SetConverted(value); }
-    public double doubleValue { get => Convert.ToDouble(this.value); set => this.SetConverted(value); }
     public string stringValue { get => this.value?.ToString() ?? string.Empty; set => this.SetConverted(this.valueType == typeof(char) ? (value + "\0")[0] : value); }
     public Color colorValue { get => (Color)this.value; set => this.value = value; }
     public Vector2 vector2Value { get => (Vector2)this.value; set => this.value = value; }
@@ -289,17 +287,8 @@ public class SerializedProperty : IEnumerable
 
     public void ClearArray() => this.SetItems(new List<object>());
 
-    public bool Next(bool enterChildren) => this.Step(enterChildren, false);
-
     /// Steps to the next visible property (into the children first if asked); at the end returns false and the path is "".
     public bool NextVisible(bool enterChildren) => this.Step(enterChildren, true);
-
-    public SerializedProperty GetEndProperty()
-    {
-        SerializedProperty end = this.Copy();
-        end.Step(false, true);
-        return end;
-    }
 
     /// The visible descendants, in order.
     public IEnumerator GetEnumerator()

@@ -14,11 +14,8 @@ namespace UnityEditor;
 public enum BuildTarget
 {
     StandaloneOSX = 2,
-    iOS = 9,
     Android = 13,
     StandaloneWindows64 = 19,
-    WebGL = 20,
-    StandaloneLinux64 = 24,
 }
 
 public enum BuildTargetGroup
@@ -111,24 +108,14 @@ public sealed class PlayerSettings : Object
         return t;
     }
 
-    private static GraphicsDeviceType[] DefaultApis(BuildTarget target) => target == BuildTarget.StandaloneOSX || target == BuildTarget.iOS ? new[] { GraphicsDeviceType.Metal }
-        : target == BuildTarget.StandaloneLinux64 ? new[] { GraphicsDeviceType.OpenGLCore, GraphicsDeviceType.Vulkan }
-        : target == BuildTarget.Android ? new[] { GraphicsDeviceType.Vulkan, GraphicsDeviceType.OpenGLES3 }
-        : target == BuildTarget.WebGL ? new[] { GraphicsDeviceType.OpenGLES3 } : new[] { GraphicsDeviceType.Direct3D11 };
-
-    public static GraphicsDeviceType[] GetGraphicsAPIs(BuildTarget platform)
-    {
-        TargetApis t = Apis(platform);
-        return t.useDefault ? DefaultApis(platform) : t.apis.ToArray();
-    }
+    private static GraphicsDeviceType[] DefaultApis(BuildTarget target) => target == BuildTarget.StandaloneOSX ? new[] { GraphicsDeviceType.Metal }
+        : target == BuildTarget.Android ? new[] { GraphicsDeviceType.Vulkan, GraphicsDeviceType.OpenGLES3 } : new[] { GraphicsDeviceType.Direct3D11 };
 
     public static void SetGraphicsAPIs(BuildTarget platform, GraphicsDeviceType[] apis)
     {
         Apis(platform).apis = apis?.ToArray() ?? new GraphicsDeviceType[0];
         Save();
     }
-
-    public static bool GetUseDefaultGraphicsAPIs(BuildTarget platform) => Apis(platform).useDefault;
 
     public static void SetUseDefaultGraphicsAPIs(BuildTarget platform, bool automatic)
     {

@@ -231,7 +231,7 @@ namespace UnityEditor
             return Controls.Object(Imgui.Resolve(label.text), obj, objType);
         }
 
-        /// <summary>Prints "[Info] message" ([Error], [Warning], [None]).</summary>
+        /// <summary>Prints "[Info] message" ([Error]).</summary>
         public static void HelpBox(string message, MessageType type)
         {
             Imgui.NextRect(36f);
@@ -273,5 +273,5 @@ namespace UnityEditor
         public static GUIStyle miniButtonRight { get; } = new GUIStyle();
     }
 
-    public enum MessageType { None, Info, Warning, Error }
+    public enum MessageType { Info = 1, Error = 3 }
 }

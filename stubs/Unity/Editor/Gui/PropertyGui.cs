@@ -24,10 +24,8 @@ namespace UnityEditor
 
     public abstract class PropertyDrawer
     {
-        internal FieldInfo m_FieldInfo;
         internal PropertyAttribute m_Attribute;
 
-        public FieldInfo fieldInfo => m_FieldInfo;
         public PropertyAttribute attribute => m_Attribute;
 
         public virtual void OnGUI(Rect position, SerializedProperty property, GUIContent label) =>
@@ -75,7 +73,6 @@ namespace UnityEditor
             if (!Instances.TryGetValue((drawerType, field, attribute), out var drawer))
             {
                 drawer = (PropertyDrawer)Activator.CreateInstance(drawerType, true);
-                drawer.m_FieldInfo = field;
                 drawer.m_Attribute = attribute;
                 Instances[(drawerType, field, attribute)] = drawer;
             }

@@ -122,10 +122,7 @@ namespace ModApi.Craft.Parts.Attributes
     {
         public DesignerPartModifierAttribute(string name)
         {
-            this.Name = name;
         }
-
-        public string Name { get; }
     }
 
     /// <summary>

@@ -17,7 +17,6 @@ namespace ModApi.Craft.Parts
     /// </summary>
     public abstract class PartModifierScript<TData> : PartModifierScript where TData : PartModifierData
     {
-        public TData Data { get; set; }
     }
 
     /// <summary>

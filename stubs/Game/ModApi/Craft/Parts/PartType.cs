@@ -176,7 +176,6 @@ namespace ModApi.Craft.Parts
         public AttachPoint(int index, XElement attachPointXml)
         {
             XmlFields.Load(this, attachPointXml);
-            this.Index = index;
             this._name = (string)attachPointXml.Attribute("name") ?? "AttachPoint" + index;
             this._position = ReadVector(attachPointXml, "position");
             this._rotation = ReadVector(attachPointXml, "rotation");
@@ -191,8 +190,6 @@ namespace ModApi.Craft.Parts
         {
             get { return this._ignoreSurfaces; }
         }
-
-        public int Index { get; private set; }
 
         public string Name
         {

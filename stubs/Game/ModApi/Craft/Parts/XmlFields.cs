@@ -11,15 +11,15 @@ namespace ModApi.Craft.Parts
 
     /// <summary>
     /// Maps the serialized fields of a data object (public, or private with [SerializeField]) of simple types to
-    /// XML attributes, from the most basic type down (below the stop type): "_maxThrust" is written as "maxThrust".
+    /// XML attributes, from the most basic type down: "_maxThrust" is written as "maxThrust".
     /// Vectors are written as "x,y,z".
     /// </summary>
     internal static class XmlFields
     {
-        public static IEnumerable<FieldInfo> Get(Type type, Type stopType)
+        public static IEnumerable<FieldInfo> Get(Type type)
         {
             var types = new List<Type>();
-            for (Type t = type; t != null && t != typeof(object) && t != stopType; t = t.BaseType)
+            for (Type t = type; t != null && t != typeof(object); t = t.BaseType)
             {
                 types.Insert(0, t);
             }
@@ -35,9 +35,9 @@ namespace ModApi.Craft.Parts
             return char.ToLowerInvariant(name[0]) + name.Substring(1);
         }
 
-        public static void Load(object target, XElement xml, Type stopType = null)
+        public static void Load(object target, XElement xml)
         {
-            foreach (FieldInfo field in Get(target.GetType(), stopType))
+            foreach (FieldInfo field in Get(target.GetType()))
             {
                 var attribute = xml.Attribute(AttributeName(field));
                 if (attribute != null)
@@ -47,9 +47,9 @@ namespace ModApi.Craft.Parts
             }
         }
 
-        public static List<XAttribute> Save(object target, Type stopType = null)
+        public static List<XAttribute> Save(object target)
         {
-            return Get(target.GetType(), stopType)
+            return Get(target.GetType())
                 .Select(f => new { Name = AttributeName(f), Value = f.GetValue(target) })
                 .Where(x => x.Value != null)
                 .Select(x => new XAttribute(x.Name, Format(x.Value)))

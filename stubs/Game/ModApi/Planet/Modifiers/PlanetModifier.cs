@@ -2,8 +2,6 @@
 namespace ModApi.Planet.Modifiers
 {
     using System;
-    using System.Xml.Linq;
-    using ModApi.Craft.Parts;
     using UnityEngine;
 
     /// <summary>
@@ -30,7 +28,7 @@ namespace ModApi.Planet.Modifiers
     }
 
     /// <summary>
-    /// A component that takes part in generating a planet. Its serialized fields are saved as XML attributes.
+    /// A component that takes part in generating a planet.
     /// </summary>
     public abstract class PlanetModifier : MonoBehaviour
     {
@@ -48,40 +46,5 @@ namespace ModApi.Planet.Modifiers
         public virtual void Randomize(PlanetModifierRandomizationFlags flags)
         {
         }
-
-        /// <summary>
-        /// Saves the modifier's settings as attributes of the element.
-        /// </summary>
-        public virtual void SaveXml(XElement xml)
-        {
-            xml.Add(XmlFields.Save(this, typeof(PlanetModifier)));
-        }
-
-        /// <summary>
-        /// Restores the modifier's settings from the element's attributes.
-        /// </summary>
-        protected virtual void RestoreXml(XElement xml)
-        {
-            XmlFields.Load(this, xml, typeof(PlanetModifier));
-        }
-    }
-}
-
-namespace ModApi.Planet.Modifiers.Attributes
-{
-    using System;
-
-    /// <summary>
-    /// Sets the type id of a planet modifier, the name of its XML element.
-    /// </summary>
-    [AttributeUsage(AttributeTargets.Class)]
-    public class PlanetModifierTypeIdAttribute : Attribute
-    {
-        public PlanetModifierTypeIdAttribute(string typeId)
-        {
-            this.TypeId = typeId;
-        }
-
-        public string TypeId { get; }
     }
 }

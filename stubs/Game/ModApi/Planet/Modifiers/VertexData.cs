@@ -24,20 +24,6 @@ namespace ModApi.Planet.Modifiers.VertexData
         /// Gets the pass the modifier runs in.
         /// </summary>
         public abstract VertexDataPlanetModifierPassType Pass { get; }
-
-        /// <summary>
-        /// Updates the vertex data of one vertex.
-        /// </summary>
-        public virtual void GetVertexData(PlanetVertexDataInput input, PlanetVertexData data)
-        {
-        }
-
-        /// <summary>
-        /// Updates the biome-specific vertex data of one vertex.
-        /// </summary>
-        public virtual void GetVertexData(PlanetVertexDataInput input, PlanetBiomeVertexData data)
-        {
-        }
     }
 
     /// <summary>
