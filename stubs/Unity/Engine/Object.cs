@@ -61,26 +61,43 @@ public class Object
     /// Sends a Unity message (most derived declaration, any access) if the object's type declares it.
     internal static bool CallMessage(object target, string method, params object[] args)
     {
-        for (Type t = target?.GetType(); t != null && t != typeof(object); t = t.BaseType)
+        MethodInfo m = FindMessage(target?.GetType(), method, args.Length);
+        if (m == null)
+        {
+            return false;
+        }
+
+        InvokeMessage(m, target, args);
+        return true;
+    }
+
+    /// The most derived declaration (any access) of a message with that many parameters on type or its bases, or null.
+    internal static MethodInfo FindMessage(Type type, string method, int argCount)
+    {
+        for (Type t = type; t != null && t != typeof(object); t = t.BaseType)
         {
             MethodInfo m = t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
-                .FirstOrDefault(x => x.Name == method && x.GetParameters().Length == args.Length);
+                .FirstOrDefault(x => x.Name == method && x.GetParameters().Length == argCount);
             if (m != null)
             {
-                try
-                {
-                    m.Invoke(target, args);
-                }
-                catch (TargetInvocationException e)
-                {
-                    Debug.LogException(e.InnerException ?? e);
-                }
-
-                return true;
+                return m;
             }
         }
 
-        return false;
+        return null;
+    }
+
+    /// Invokes a message; an exception out of it is logged, as Unity logs a failing message and goes on.
+    internal static void InvokeMessage(MethodInfo m, object target, object[] args)
+    {
+        try
+        {
+            m.Invoke(target, args);
+        }
+        catch (TargetInvocationException e)
+        {
+            Debug.LogException(e.InnerException ?? e);
+        }
     }
 }
 

@@ -170,19 +170,13 @@ internal static class Postprocessors
     {
         foreach (Type t in Types())
         {
-            MethodInfo m = null;
-            for (Type x = t; m == null && x != typeof(AssetPostprocessor); x = x.BaseType)
-            {
-                m = x.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
-                    .FirstOrDefault(mi => mi.Name == message && mi.GetParameters().Length == args.Length);
-            }
-
+            MethodInfo m = UnityEngine.Object.FindMessage(t, message, args.Length);
             if (m != null)
             {
                 var p = (AssetPostprocessor)Activator.CreateInstance(t, true);
                 p.assetPath = path;
                 p.assetImporter = importer;
-                Invoke(m, p, args);
+                UnityEngine.Object.InvokeMessage(m, p, args);
             }
         }
     }
@@ -196,20 +190,8 @@ internal static class Postprocessors
                 .FirstOrDefault(mi => mi.Name == "OnPostprocessAllAssets" && mi.GetParameters().Length == 4);
             if (m != null)
             {
-                Invoke(m, null, new object[] { imported, deleted, moved, movedFrom });
+                UnityEngine.Object.InvokeMessage(m, null, new object[] { imported, deleted, moved, movedFrom });
             }
-        }
-    }
-
-    private static void Invoke(MethodInfo m, object target, object[] args)
-    {
-        try
-        {
-            m.Invoke(target, args);
-        }
-        catch (TargetInvocationException e)
-        {
-            Debug.LogException(e.InnerException ?? e);
         }
     }
 }

@@ -57,16 +57,12 @@ namespace UnityEditor
     {
         internal static bool Send(object target, string message)
         {
-            for (var t = target.GetType(); t != null && t != typeof(object); t = t.BaseType)
-            {
-                var m = t.GetMethod(message, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly, null, Type.EmptyTypes, null);
-                if (m == null)
-                    continue;
-                try { m.Invoke(target, null); }
-                catch (TargetInvocationException e) { ExceptionDispatchInfo.Capture(e.InnerException).Throw(); }
-                return true;
-            }
-            return false;
+            var m = UnityEngine.Object.FindMessage(target.GetType(), message, 0);
+            if (m == null)
+                return false;
+            try { m.Invoke(target, null); }
+            catch (TargetInvocationException e) { ExceptionDispatchInfo.Capture(e.InnerException).Throw(); }
+            return true;
         }
     }
 

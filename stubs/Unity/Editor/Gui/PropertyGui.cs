@@ -42,11 +42,7 @@ namespace UnityEditor
         static int _assemblies;
 
         /// <summary>All loaded types (types that fail to load are left out).</summary>
-        internal static IEnumerable<Type> AllTypes() => AppDomain.CurrentDomain.GetAssemblies().Where(a => !a.IsDynamic).SelectMany(a =>
-        {
-            try { return a.GetTypes(); }
-            catch (ReflectionTypeLoadException e) { return e.Types.Where(t => t != null); }
-        });
+        internal static IEnumerable<Type> AllTypes() => AppDomain.CurrentDomain.GetAssemblies().Where(a => !a.IsDynamic).SelectMany(ScriptableObject.SafeTypes);
 
         static Type DrawerType(Type type)
         {
