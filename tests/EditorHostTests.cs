@@ -11,7 +11,7 @@ namespace Tests
         public void MenuStep_RunsPartManagerMenuItemAndCreatesItsAssetNumberedWhenTaken()
         {
             using var project = new EditorProject();
-            var menu = MenuJobsTests.MenuPath("CreatePartManagerObject");
+            var menu = EditorProject.MenuPath("CreatePartManagerObject");
 
             project.Run("menu", menu, "menu", menu);
 

@@ -1,6 +1,8 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Reflection;
+using Xunit;
 
 namespace Tests
 {
@@ -24,6 +26,12 @@ namespace Tests
         public string Output { get; private set; }
 
         public int ExitCode { get; private set; }
+
+        /// <summary>
+        /// The menu path of a MenuItems method, read from its [MenuItem] attribute.
+        /// </summary>
+        public static string MenuPath(string method) =>
+            typeof(ModApi.Editor.MenuItems).GetMethod(method).GetCustomAttribute<UnityEditor.MenuItem>().menuItem;
 
         public string PathOf(string relativePath) => Path.Combine(Root, relativePath);
 
@@ -63,6 +71,40 @@ namespace Tests
             process.WaitForExit();
             ExitCode = process.ExitCode;
             return Output;
+        }
+
+        /// <summary>
+        /// Runs the host like <see cref="Run"/> and checks that every step succeeded.
+        /// </summary>
+        public string RunChecked(params string[] steps)
+        {
+            string output = Run(steps).Replace("\r\n", "\n");
+            Assert.True(ExitCode == 0, output);
+            return output;
+        }
+
+        /// <summary>
+        /// Runs editor code in this process in the project's folder (a new editor session) and returns what it printed.
+        /// </summary>
+        public string InProcess(Action action)
+        {
+            string directory = Environment.CurrentDirectory;
+            TextWriter console = Console.Out;
+            var printed = new StringWriter();
+            try
+            {
+                Environment.CurrentDirectory = Root;
+                UnityEditor.EditorHostInput.BeginSession();
+                Console.SetOut(printed);
+                action();
+            }
+            finally
+            {
+                Console.SetOut(console);
+                Environment.CurrentDirectory = directory;
+            }
+
+            return printed.ToString();
         }
 
         public void Dispose()

@@ -25,8 +25,6 @@ namespace Tests
             + "usemtl Hull\nf 1/1 2/2 3/1\nusemtl Trim\nf 4/1 5/2 6/1\nusemtl Dark\nf 7/1 8/2 9/1\n"
             + "o Tank_Collider\nv 0 0 1\nv 1 0 1\nv 0 1 1\nusemtl A\nf 10 11 12\nusemtl B\nf 12 11 10\n";
 
-        static string Menu(string method) => typeof(ModApi.Editor.MenuItems).GetMethod(method).GetCustomAttribute<UnityEditor.MenuItem>().menuItem;
-
         static string Dump(string type, string fields) => $"{{\"type\":\"ModApi.Craft.Parts.{type}\",\"assembly\":\"ModApi\",\"fields\":{{{fields}}}}}";
 
         static string TextureStyle(string id) => Dump("Styles.Editor.PartTextureStyleDefinition", $"\"_id\":\"{id}\",\"_displayName\":\"{id} style\"");
@@ -90,19 +88,12 @@ namespace Tests
             // Moves are reported by the editor's own asset moves, which the host has no step for: the batch is sent here.
             File.Delete(project.PathOf(xml));
             var onPostprocessAllAssets = typeof(ModApi.Editor.AssetPostprocessor).GetMethod("OnPostprocessAllAssets", BindingFlags.Static | BindingFlags.NonPublic);
-            string directory = Environment.CurrentDirectory;
-            try
+            project.InProcess(() =>
             {
-                Environment.CurrentDirectory = project.Root;
-                UnityEditor.EditorHostInput.BeginSession();
                 string[] none = new string[0], inFolder = { styles + "Metal.asset" }, outside = { "Assets/Metal.asset" };
                 onPostprocessAllAssets.Invoke(null, new object[] { none, none, inFolder, outside });
                 Assert.True(project.Exists(xml));
-            }
-            finally
-            {
-                Environment.CurrentDirectory = directory;
-            }
+            });
         }
 
         [Fact]
@@ -112,7 +103,7 @@ namespace Tests
             project.Write(Meshes + "Tank.obj", TankObj);
             project.Write("Assets/ModTools/Parts/Materials/PartEditorTestMaterial.mat", "material");
 
-            string output = project.Run("menu", Menu("CreatePartModelImportDataSet"), "inspect", ImportData, "click", "Add Model", "click", "Models",
+            string output = project.Run("menu", EditorProject.MenuPath("CreatePartModelImportDataSet"), "inspect", ImportData, "click", "Add Model", "click", "Models",
                 "click", "[new]", "type", "Model=" + Meshes + "Tank.obj", "click", "Meshes", "click", "Body", "type", "Subpart Id=1",
                 "pick", "Submesh 1=Trim 3", "type", "Sort Order Override=2,0,1", "click", "Anti Distortion",
                 "inspect", ImportData, "click", "Save Changes", "show", Meshes + "Tank.obj");
@@ -183,7 +174,7 @@ namespace Tests
             project.Write(Meshes + "Sorted.obj.meta", JsonSerializer.Serialize(new { userData = " <PartModelData><PartMeshData id='A' sortOrderOverride='0' />"
                 + "<PartMeshData id='B' sortOrderOverride='0,2' /><PartMeshData id='C' sortOrderOverride='x,1' /><PartMeshData id='D' sortOrderOverride=' 1, 0 ' /></PartModelData>" }));
 
-            string output = project.Run("menu", Menu("CreatePartModelImportDataSet"), "inspect", ImportData, "click", "Add Model", "click", "Models",
+            string output = project.Run("menu", EditorProject.MenuPath("CreatePartModelImportDataSet"), "inspect", ImportData, "click", "Add Model", "click", "Models",
                 "click", "[new]", "type", "Model=" + Meshes + "Sorted.obj", "show", ImportData);
 
             Assert.Equal(0, project.ExitCode);
@@ -200,7 +191,7 @@ namespace Tests
             using var project = new EditorProject();
             project.Write(Meshes + "Wing.obj", "v 0 0 0\nv 1 0 0\nv 0 1 0\no Hull\nusemtl A\nf 1 2 3\nusemtl B\nf 3 2 1\nusemtl C\nf 1 3 2\no Hull_Collider\nf 1 2 3\n");
 
-            string output = project.Run("menu", Menu("CreatePartModelImportDataSet"), "inspect", ImportData, "click", "Add Model", "click", "Models",
+            string output = project.Run("menu", EditorProject.MenuPath("CreatePartModelImportDataSet"), "inspect", ImportData, "click", "Add Model", "click", "Models",
                 "click", "[new]", "type", "Model=" + Meshes + "Wing.obj", "click", "Meshes", "click", "Hull", "click", "Hull_Collider");
 
             Assert.Equal(0, project.ExitCode);

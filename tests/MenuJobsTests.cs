@@ -1,10 +1,7 @@
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Text.RegularExpressions;
 using System.Text.Json.Nodes;
-using ModApi.Editor;
-using UnityEditor;
 using Xunit;
 
 namespace Tests
@@ -16,11 +13,6 @@ namespace Tests
     {
         private const string ModData = "{\"type\": \"ModApi.Editor.ModData\", \"assembly\": \"ModApi.Editor\", \"name\": \"ModData\", "
             + "\"fields\": {\"_partCategories\": [], \"_partStyleExtensions\": [], \"_partTextureStyles\": []}}";
-
-        /// <summary>
-        /// The menu path of a MenuItems method, read from its attribute.
-        /// </summary>
-        internal static string MenuPath(string method) => typeof(MenuItems).GetMethod(method).GetCustomAttribute<MenuItem>().menuItem;
 
         private static JsonObject Dependencies(EditorProject project) => JsonNode.Parse(project.Read("Packages/manifest.json"))["dependencies"].AsObject();
 
@@ -73,7 +65,7 @@ namespace Tests
             using var project = new EditorProject();
             Directory.CreateDirectory(project.PathOf("Assets/Models"));
 
-            project.Run("menu", MenuPath("CreatePartModelImportDataSet"), "select", "Assets/Models", "menu", MenuPath("CreatePartModelImportDataSet"),
+            project.Run("menu", EditorProject.MenuPath("CreatePartModelImportDataSet"), "select", "Assets/Models", "menu", EditorProject.MenuPath("CreatePartModelImportDataSet"),
                 "show", "Assets/Content/Craft/Parts/Meshes/_PartModelImportData.asset", "show", "Assets/Models/_PartModelImportData.asset");
 
             Assert.Equal(0, project.ExitCode);
@@ -87,7 +79,7 @@ namespace Tests
             using var project = new EditorProject();
             project.Write("Assets/Content/Craft/Parts/Meshes/_PartModelImportData.asset", "kept");
 
-            var output = project.Run("menu", MenuPath("CreatePartModelImportDataSet"));
+            var output = project.Run("menu", EditorProject.MenuPath("CreatePartModelImportDataSet"));
 
             Assert.Equal(0, project.ExitCode);
             Assert.Contains("[Dialog] _PartModelImportData.asset Already Exists: A '_PartModelImportData.asset' script already exists at path: "
@@ -102,7 +94,7 @@ namespace Tests
             using var project = new EditorProject();
             project.Write("Assets/ModData.asset", ModData);
 
-            project.Run("menu", MenuPath("CreatePartCategory"), "menu", MenuPath("CreatePartCategory"));
+            project.Run("menu", EditorProject.MenuPath("CreatePartCategory"), "menu", EditorProject.MenuPath("CreatePartCategory"));
 
             Assert.Equal(0, project.ExitCode);
             Assert.Contains("Designer Part Categories Updated", project.Output);
@@ -119,7 +111,7 @@ namespace Tests
             using var project = new EditorProject();
             project.Write("Assets/ModData.asset", ModData);
 
-            project.Run("menu", MenuPath("CreatePartTextureStyleDefinition"));
+            project.Run("menu", EditorProject.MenuPath("CreatePartTextureStyleDefinition"));
 
             Assert.Equal(0, project.ExitCode);
             Assert.Contains("Part Texture Styles XML Regenerated", project.Output);
@@ -135,7 +127,7 @@ namespace Tests
             using var project = new EditorProject();
             project.Write("Assets/ModData.asset", ModData);
 
-            project.Run("menu", MenuPath("CreatePartStyleExtension"));
+            project.Run("menu", EditorProject.MenuPath("CreatePartStyleExtension"));
 
             Assert.Equal(0, project.ExitCode);
             Assert.Contains("Part Style Extensions XML Regenerated", project.Output);
@@ -150,12 +142,12 @@ namespace Tests
         public void ComponentMenus_AddEachComponentOnceToSelectedPrefabChild()
         {
             using var project = new EditorProject();
-            project.Run("menu", MenuPath("CreatePartManagerObject"), "inspect", "Assets/Content/Craft/Parts/PartManager.asset", "type", "Part ID=P1", "click", "Create Part");
+            project.Run("menu", EditorProject.MenuPath("CreatePartManagerObject"), "inspect", "Assets/Content/Craft/Parts/PartManager.asset", "type", "Part ID=P1", "click", "Create Part");
             Assert.Equal(0, project.ExitCode);
             const string child = "Assets/Content/Craft/Parts/Prefabs/P1.prefab#PartType";
 
-            project.Run("select", child, "menu", MenuPath("CreatePartPrefabReferenceComponent"), "menu", MenuPath("CreatePartColliderScriptComponent"),
-                "menu", MenuPath("CreatePartMeshScriptComponent"), "menu", MenuPath("CreatePartMeshScriptComponent"));
+            project.Run("select", child, "menu", EditorProject.MenuPath("CreatePartPrefabReferenceComponent"), "menu", EditorProject.MenuPath("CreatePartColliderScriptComponent"),
+                "menu", EditorProject.MenuPath("CreatePartMeshScriptComponent"), "menu", EditorProject.MenuPath("CreatePartMeshScriptComponent"));
 
             Assert.Equal(0, project.ExitCode);
             var output = project.Run("show", child);
@@ -170,8 +162,8 @@ namespace Tests
         {
             using var project = new EditorProject();
 
-            var output = project.Run("menu", MenuPath("CreatePartPrefabReferenceComponent"), "menu", MenuPath("CreatePartColliderScriptComponent"),
-                "menu", MenuPath("CreatePartMeshScriptComponent"));
+            var output = project.Run("menu", EditorProject.MenuPath("CreatePartPrefabReferenceComponent"), "menu", EditorProject.MenuPath("CreatePartColliderScriptComponent"),
+                "menu", EditorProject.MenuPath("CreatePartMeshScriptComponent"));
 
             Assert.Equal(0, project.ExitCode);
             Assert.DoesNotContain("rror", output);
@@ -183,7 +175,7 @@ namespace Tests
             using var project = new EditorProject();
             Directory.CreateDirectory(project.PathOf("Assets/Content/XML UI/Menus"));
 
-            project.Run("answer", "Assets/Content/XML UI/Menus/Main.xml", "menu", MenuPath("CreateUIXml"));
+            project.Run("answer", "Assets/Content/XML UI/Menus/Main.xml", "menu", EditorProject.MenuPath("CreateUIXml"));
 
             Assert.Equal(0, project.ExitCode);
             Assert.Equal("<XmlLayout xmlns=\"http://www.w3schools.com\" xmlns:xsi=\"http://www.w3.org/2001/XMLSchema-instance\" "
@@ -191,7 +183,7 @@ namespace Tests
 
             // Outside a mod project the panel starts in Resources and the schema is the package's.
             using var gameProject = new EditorProject(modProject: false);
-            gameProject.Run("menu", MenuPath("CreateUIXml"));
+            gameProject.Run("menu", EditorProject.MenuPath("CreateUIXml"));
             Assert.Contains("[Panel] Create New UI XML -> Assets/Resources/Ui/Xml/NewUI.xml", gameProject.Output);
             Assert.Contains("xsi:noNamespaceSchemaLocation=\"..\\..\\..\\Packages\\ThirdParty\\XmlLayout\\UI\\XmlLayout\\Configuration\\XmlLayout.xsd\"",
                 gameProject.Read("Assets/Resources/Ui/Xml/NewUI.xml"));
@@ -202,7 +194,7 @@ namespace Tests
         {
             using var project = new EditorProject();
 
-            project.Run("answer", "cancel", "menu", MenuPath("CreateUIXml"));
+            project.Run("answer", "cancel", "menu", EditorProject.MenuPath("CreateUIXml"));
 
             Assert.Equal(0, project.ExitCode);
             Assert.Contains("[Panel] Create New UI XML -> (cancelled)", project.Output);
@@ -213,14 +205,14 @@ namespace Tests
         public void WindowMenus_OpenModBuilderOnlyInModProjectAndDetailTextureBuilder()
         {
             using var project = new EditorProject();
-            project.Run("menu", MenuPath("ShowModBuilderWindow"), "menu", MenuPath("ShowPartDetailTextureBuilderWindow"));
+            project.Run("menu", EditorProject.MenuPath("ShowModBuilderWindow"), "menu", EditorProject.MenuPath("ShowPartDetailTextureBuilderWindow"));
             Assert.Equal(0, project.ExitCode);
             Assert.Contains("[Button] Start Creating Mod", project.Output);
             Assert.Contains("# Window: Detail Texture Builder", project.Output);
             Assert.Contains("[Button] Build Detail Texture (disabled)", project.Output);
 
             using var gameProject = new EditorProject(modProject: false);
-            gameProject.Run("menu", MenuPath("ShowModBuilderWindow"));
+            gameProject.Run("menu", EditorProject.MenuPath("ShowModBuilderWindow"));
             Assert.Equal(0, gameProject.ExitCode);
             Assert.DoesNotContain("[Window opened]", gameProject.Output);
         }

@@ -37,12 +37,7 @@ namespace Tests
             return project;
         }
 
-        private static string Run(EditorProject project, params string[][] steps)
-        {
-            string output = project.Run(steps.SelectMany(x => x).ToArray());
-            Assert.True(project.ExitCode == 0, output);
-            return output;
-        }
+        private static string Run(EditorProject project, params string[][] steps) => project.RunChecked(steps.SelectMany(x => x).ToArray());
 
         private static string[] Steps(params string[] steps) => steps;
 

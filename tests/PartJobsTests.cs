@@ -37,9 +37,6 @@ namespace Tests
   <Part name=""Nose""><PartType id=""Nose1"" prefabPath=""Craft/Parts/Prefabs/Nose1.prefab"" /></Part>
 </Parts>";
 
-        static string MenuPath(string method) =>
-            typeof(ModApi.Editor.MenuItems).GetMethod(method).GetCustomAttribute<UnityEditor.MenuItem>().menuItem;
-
         /// <summary>A mod project with ModData (and the stock Parts.xml when asked).</summary>
         static EditorProject NewProject(bool stockParts = false)
         {
@@ -53,15 +50,8 @@ namespace Tests
             return project;
         }
 
-        static string Run(EditorProject project, params string[] steps)
-        {
-            string output = project.Run(steps);
-            Assert.True(project.ExitCode == 0, output);
-            return output;
-        }
-
         /// <summary>Creates the part manager and inspects it.</summary>
-        static string[] OpenManager() => new[] { "menu", MenuPath("CreatePartManagerObject"), "inspect", Manager };
+        static string[] OpenManager() => new[] { "menu", EditorProject.MenuPath("CreatePartManagerObject"), "inspect", Manager };
 
         /// <summary>Creates a part through the manager's "Create Part" (which opens it in Prefab Mode).</summary>
         static string[] CreatePart() => Steps(OpenManager(), new[] { "type", "Create New Part/Part ID=Fan", "click", "Create Part" });
@@ -72,7 +62,7 @@ namespace Tests
         public void PartManager_CreatePart_WritesPartAndPartTypePrefabs()
         {
             using var project = NewProject();
-            string output = Run(project, Steps(CreatePart(), new[] { "show", Fan, "show", "Assets/Content/Craft/Parts/Prefabs/PartTypes/Fan.prefab" }));
+            string output = project.RunChecked(Steps(CreatePart(), new[] { "show", Fan, "show", "Assets/Content/Craft/Parts/Prefabs/PartTypes/Fan.prefab" }));
             Assert.Contains("Part 'Fan' created at " + Fan, output);
             Assert.Contains("[Object] Parts: Fan (PartDefinition)", output);
             string part = output.Substring(output.IndexOf("> show " + Fan), output.IndexOf("> show Assets/Content/Craft/Parts/Prefabs/PartTypes") - output.IndexOf("> show " + Fan));
@@ -93,7 +83,7 @@ namespace Tests
         public void PartManager_CreateModifier_WritesThreeFilesAndRefusesBlankOrExistingNames()
         {
             using var project = NewProject();
-            string output = Run(project, Steps(OpenManager(),
+            string output = project.RunChecked(Steps(OpenManager(),
                 new[] { "type", "Create New Part Modifier/Name=9 Jet-Pack", "click", "Create Modifier" },
                 new[] { "inspect", Manager, "click", "Create Modifier" },
                 new[] { "inspect", Manager, "type", "Create New Part Modifier/Name=9 Jet-Pack", "click", "Create Modifier" }));
@@ -111,7 +101,7 @@ namespace Tests
         public void PartManager_CreateCategoryAndCreateStyle_CreateAssetsAndRegenerate()
         {
             using var project = NewProject();
-            Run(project, Steps(OpenManager(), new[]
+            project.RunChecked(Steps(OpenManager(), new[]
             {
                 "type", "Create New Designer Part Category/Name=Engines", "click", "Create Category", "type", "Create New Part Texture Style/Style ID=Shiny", "click", "Create Style",
             }));
@@ -127,7 +117,7 @@ namespace Tests
         public void PartManager_ExtendExistingPartStyle_CreatesExtensionFromStockPopups()
         {
             using var project = NewProject(stockParts: true);
-            string output = Run(project, Steps(OpenManager(), new[] { "pick", "Part=Fuel Tank", "click", "Create Extension" }));
+            string output = project.RunChecked(Steps(OpenManager(), new[] { "pick", "Part=Fuel Tank", "click", "Create Extension" }));
             Assert.Contains("[Popup] Part: --Select Part-- {--Select Part--|Fuel Tank|Nose1}", output);
             string extension = project.Read("Assets/Content/Craft/Parts/Styles/Fuel Tank - Body - Snow.asset");
             Assert.Contains("\"_partId\": \"Tank1\"", extension);
@@ -139,7 +129,7 @@ namespace Tests
         public void PartManager_CloneStockPart_CopiesModifiersAttachPointsStylesAndReferencesStockPrefab()
         {
             using var project = NewProject(stockParts: true);
-            string output = Run(project, Steps(OpenManager(),
+            string output = project.RunChecked(Steps(OpenManager(),
                 new[] { "pick", "Stock Part=Tank1 - Small Tank", "type", "New Part ID=Tank2", "click", "Clone Part", "show", "Assets/Content/Craft/Parts/Prefabs/Tank2.prefab" }));
             string clone = output.Substring(output.IndexOf("> show"));
             Assert.Contains("_id: Tank2", clone);
@@ -158,17 +148,17 @@ namespace Tests
         public void PartManager_ValidateSaveRowsAndSaveAllParts()
         {
             using var project = NewProject();
-            Run(project, CreatePart());
-            string output = Run(project, "inspect", Manager, "click", "Parts/Validate");
+            project.RunChecked(CreatePart());
+            string output = project.RunChecked("inspect", Manager, "click", "Parts/Validate");
             Assert.Contains("Validating Part: Fan", output);
             Assert.Contains("Validation Complete for Part: Fan", output);
             Assert.False(project.Exists("Assets/Resources/Craft/Parts/Definitions/Fan.xml"));
             // The row keeps its part after saving it: Validate on the same inspector still works.
-            output = Run(project, "inspect", Manager, "click", "Parts/Save", "select", Manager, "click", "Parts/Validate");
+            output = project.RunChecked("inspect", Manager, "click", "Parts/Save", "select", Manager, "click", "Parts/Validate");
             Assert.True(project.Exists("Assets/Resources/Craft/Parts/Definitions/Fan.xml"));
             Assert.Contains("Validation Complete for Part: Fan", output.Substring(output.IndexOf("Save Complete for Part: Fan")));
             File.Delete(project.PathOf("Assets/Resources/Craft/Parts/Definitions/Fan.xml"));
-            output = Run(project, "inspect", Manager, "click", "Save All Parts");
+            output = project.RunChecked("inspect", Manager, "click", "Save All Parts");
             Assert.Contains("Saving all parts...", output);
             Assert.Contains("Saving of all parts is complete.", output);
             Assert.True(project.Exists("Assets/Resources/Craft/Parts/Definitions/Fan.xml"));
@@ -178,11 +168,11 @@ namespace Tests
         public void PartDefinition_ValidatePartSavesNothing_SavePartWritesXmlAndRuntimePrefab_AddsXmlToModDataOnce()
         {
             using var project = NewProject();
-            Run(project, CreatePart());
-            string output = Run(project, "inspect", Fan, "click", "Validate Part");
+            project.RunChecked(CreatePart());
+            string output = project.RunChecked("inspect", Fan, "click", "Validate Part");
             Assert.Contains("Validation Complete for Part: Fan", output);
             Assert.False(project.Exists("Assets/Resources/Craft/Parts/Definitions/Fan.xml"));
-            Run(project, "inspect", Fan, "click", "Save Part", "inspect", Fan, "click", "Save Part");
+            project.RunChecked("inspect", Fan, "click", "Save Part", "inspect", Fan, "click", "Save Part");
             var part = XElement.Parse(project.Read("Assets/Resources/Craft/Parts/Definitions/Fan.xml"));
             XElement partType = part.Element("PartType");
             Assert.Equal("Fan", (string)partType.Attribute("id"));
@@ -202,12 +192,12 @@ namespace Tests
         {
             using var project = NewProject();
             project.Write("Library/ScriptAssemblies/TestModScripts.dll", File.ReadAllBytes(TestPaths.ModScriptsAssembly));
-            string output = Run(project, Steps(new[] { "load" }, CreatePart(), new[]
+            string output = project.RunChecked(Steps(new[] { "load" }, CreatePart(), new[]
             {
                 "inspect", Fan, "pick", "Add Modifiers=Booster", "click", "Add", "click", "Add Designer Part", "click", "Add Attach Point", "inspect", Fan, "click", "Save Part",
             }));
             Assert.Contains("[Popup] Add Modifiers: --Select Modifier to Add-- {--Select Modifier to Add--|Booster|---------------------|Config", output);
-            output = Run(project, "load", "show", Fan);
+            output = project.RunChecked("load", "show", Fan);
             Assert.Contains("GameObject DesignerPart2", output);
             Assert.Contains("GameObject AttachPoint2", output);
             Assert.Equal(3, output.Split("[BoosterEditorScript]").Length - 1);
@@ -224,7 +214,7 @@ namespace Tests
                 + "\"children\":[{\"id\":5,\"name\":\"Focus\",\"components\":[{\"id\":6,\"type\":\"UnityEngine.Transform\",\"assembly\":\"UnityEngine\",\"fields\":{\"m_LocalPosition\":{\"x\":10,\"y\":0,\"z\":0}}}]}]}}";
             project.Write("Assets/Cam.prefab", Camera.Replace("FOCUS", "{\"$local\":6}"));
             project.Write("Assets/NoFocus.prefab", Camera.Replace("FOCUS", "null"));
-            string output = Run(project, "inspect", "Assets/Cam.prefab", "click", "CenterCamera", "show", "Assets/Cam.prefab", "inspect", "Assets/NoFocus.prefab", "click", "CenterCamera");
+            string output = project.RunChecked("inspect", "Assets/Cam.prefab", "click", "CenterCamera", "show", "Assets/Cam.prefab", "inspect", "Assets/NoFocus.prefab", "click", "CenterCamera");
             Assert.Contains("m_LocalRotation: euler (0.00, 90.00, 0.00)", output);
             Assert.Contains("Error: Camera focus transform not set", output);
         }
@@ -234,7 +224,7 @@ namespace Tests
         {
             using var project = NewProject(stockParts: true);
             const string Tank2 = "Assets/Content/Craft/Parts/Prefabs/Tank2.prefab";
-            string output = Run(project, Steps(OpenManager(), new[]
+            string output = project.RunChecked(Steps(OpenManager(), new[]
             {
                 "pick", "Stock Part=Tank1 - Small Tank", "type", "New Part ID=Tank2", "click", "Clone Part",
                 "inspect", Tank2 + "#Prefab", "pick", "Select Stock Prefab=Nose1", "inspect", Tank2, "click", "Save Part",
@@ -249,13 +239,13 @@ namespace Tests
         public void PartEditorScript_FieldsOrderedAndLabelledByUnityInspectorPartAttribute()
         {
             using var project = NewProject();
-            Run(project, CreatePart());
-            string output = Run(project, "inspect", Fan + "#PartType");
+            project.RunChecked(CreatePart());
+            string output = project.RunChecked("inspect", Fan + "#PartType");
             string config = output.Substring(output.IndexOf("# Inspector: PartType (ConfigEditorScript)"));
             Assert.StartsWith("# Inspector: PartType (ConfigEditorScript)\nCost\n[Int] Price: 100\n[Text] Category: \n[Int] Sort Order: 0\n[Float] Mass (t): 1\n", config.Replace("\r", ""));
             Assert.Contains("[Text] Id: Fan", output);
             // The PartType script on a designer part (parent without PartDefinition) draws nothing.
-            output = Run(project, "inspect", Fan + "#DesignerParts/Default");
+            output = project.RunChecked("inspect", Fan + "#DesignerParts/Default");
             Assert.DoesNotContain("[Text] Id: Fan", output);
         }
 
@@ -263,8 +253,8 @@ namespace Tests
         public void PartStyles_DefaultInspector_StyleSetKeepsKeysAndValuesAligned_CreatesTextureStyle()
         {
             using var project = NewProject();
-            Run(project, CreatePart());
-            string output = Run(project, "inspect", Fan + "#PartStyles", "inspect", Fan + "#PartStyles/Default", "click", "Data Keys/+", "click", "Styles/+",
+            project.RunChecked(CreatePart());
+            string output = project.RunChecked("inspect", Fan + "#PartStyles", "inspect", Fan + "#PartStyles/Default", "click", "Data Keys/+", "click", "Styles/+",
                 "inspect", Fan + "#PartStyles/Default", "type", "Data Keys/Element 0=Color", "type", "Create New Texture Style/Style ID=Chrome", "click", "Create Texture Style");
             Assert.Contains("[Toggle] Subparts Share Part Style: False", output);
             Assert.Contains("[List] Styles (size 2", output);
@@ -275,33 +265,11 @@ namespace Tests
             Assert.Equal(2, prefab.Split("\"_dataValues\":[\"\"]").Length - 1);
         }
 
-        /// <summary>Runs editor code in this process in the project's folder (a new editor session) and returns what it printed.</summary>
-        static string InProcess(EditorProject project, Action action)
-        {
-            string directory = Environment.CurrentDirectory;
-            TextWriter console = Console.Out;
-            var printed = new StringWriter();
-            try
-            {
-                Environment.CurrentDirectory = project.Root;
-                UnityEditor.EditorHostInput.BeginSession();
-                Console.SetOut(printed);
-                action();
-            }
-            finally
-            {
-                Console.SetOut(console);
-                Environment.CurrentDirectory = directory;
-            }
-
-            return printed.ToString();
-        }
-
         [Fact]
         public void PartUtilityRules_CreatePartIds_AddModifierWithoutPartType_CloneWithoutPartType_ValidateBrokenPart()
         {
             using var project = NewProject();
-            string output = InProcess(project, () =>
+            string output = project.InProcess(() =>
             {
                 Assert.Equal("A part ID is required to create a new part.", Assert.ThrowsAny<Exception>(() => PartUtility.CreatePart(" ")).Message);
                 UnityEditor.AssetDatabase.OpenAsset(UnityEditor.AssetDatabase.LoadAssetAtPath<GameObject>(PartUtility.CreatePart("Fan")));
@@ -332,7 +300,7 @@ namespace Tests
         {
             using var project = NewProject();
             project.Write("Library/ScriptAssemblies/TestModScripts.dll", File.ReadAllBytes(TestPaths.ModScriptsAssembly));
-            InProcess(project, () =>
+            project.InProcess(() =>
             {
                 Assembly mod = Assembly.LoadFrom(project.PathOf("Library/ScriptAssemblies/TestModScripts.dll"));
                 // A new editor session (domain) starts without the map the first call builds.

@@ -38,13 +38,13 @@ namespace Tests
         public void SolarSystemInspector_SavesXmlToAnsweredPath_AndLoadsXmlBack()
         {
             using var project = PlanetProject();
-            Run(project, "inspect", Planet, "click", "Save as XML", "answer", "Assets/Resources/SolarSystems/Sol.xml");
+            project.RunChecked("inspect", Planet, "click", "Save as XML", "answer", "Assets/Resources/SolarSystems/Sol.xml");
             var xml = XElement.Parse(project.Read("Assets/Resources/SolarSystems/Sol.xml").TrimStart('\uFEFF'));
             Assert.Equal("Sol", (string)xml.Attribute("name"));
             Assert.Equal(new[] { "Sun:5:", "Earth:1:Sun" }, xml.Elements("CelestialBody").Select(b => $"{b.Attribute("name").Value}:{b.Attribute("radius").Value}:{(string)b.Attribute("parent")}"));
 
             project.Write("Other.xml", "<SolarSystem name=\"Other\" description=\"d\"><CelestialBody name=\"X\" radius=\"2\" orbitRadius=\"7\"/></SolarSystem>");
-            string output = Run(project, "inspect", Planet, "click", "Load from XML", "answer", project.PathOf("Other.xml"), "show", Planet);
+            string output = project.RunChecked("inspect", Planet, "click", "Load from XML", "answer", project.PathOf("Other.xml"), "show", Planet);
             string shown = Shown(output, Planet);
             Assert.Contains("_name: Other", shown);
             Assert.Contains("_description: d", shown);
@@ -55,7 +55,7 @@ namespace Tests
         public void SolarSystemInspector_CancelledPanels_WriteAndChangeNothing()
         {
             using var project = PlanetProject();
-            string output = Run(project, "inspect", Planet, "click", "Save as XML", "click", "Load from XML", "answer", "cancel", "answer", "cancel", "show", Planet);
+            string output = project.RunChecked("inspect", Planet, "click", "Save as XML", "click", "Load from XML", "answer", "cancel", "answer", "cancel", "show", Planet);
             Assert.Contains("[Panel] Save Solar System -> (cancelled)", output);
             Assert.Contains("[Panel] Load Solar System -> (cancelled)", output);
             Assert.True(project.Exists("Assets/Resources/SolarSystems"), "the mod project's solar system folder is made for the panel");
@@ -67,7 +67,7 @@ namespace Tests
         public void PlanetTerrainInspector_AddBiome_AndRandomize_OutsideIgnoreListWithChosenOptions()
         {
             using var project = PlanetProject();
-            string output = Run(project, "inspect", Planet, "click", "Add Biome", "click", "Randomize",
+            string output = project.RunChecked("inspect", Planet, "click", "Add Biome", "click", "Randomize",
                 "inspect", Planet + "#Biomes/New Biome", "show", Planet + "#Modifiers/Noise", "show", Planet + "#Modifiers/Craters", "show", Planet + "#Modifiers/Bands");
             Assert.Contains("[Popup] Randomization Options: Random Seed {None|Random Seed|Settings|All}", output);
             Assert.Contains("Foldout ▸ Randomization Ignore List (size 1)", output);
@@ -86,7 +86,7 @@ namespace Tests
         public void VertexDataModifierInspector_DrawsNameOrderPassAndOwnFields_AndWritesEdits()
         {
             using var project = ModProject();
-            string output = Run(project, "load", "inspect", "Assets/Mod.prefab#Offset", "type", "Name=ridge", "type", "Order=3", "type", "Offset=2.5",
+            string output = project.RunChecked("load", "inspect", "Assets/Mod.prefab#Offset", "type", "Name=ridge", "type", "Order=3", "type", "Offset=2.5",
                 "show", "Assets/Mod.prefab#Offset");
             Assert.Matches(@"# Inspector: Offset \(HeightOffset\)\n\[Text\] Name: \n\[Int\] Order: 0\nPass: Height\n\[Float\] Offset: 1\n", output);
             Assert.Matches(@"_name: ridge\s+_order: 3\s+_offset: 2.5", Shown(output, "Assets/Mod.prefab#Offset"));
@@ -96,7 +96,7 @@ namespace Tests
         public void AddModifier_InsertsPickedTypeRightAfterThisOne_CommonPassGettingThisPass()
         {
             using var project = PlanetProject();
-            string output = Run(project, "inspect", Planet + "#Modifiers/Noise", "pick", "Select a modifier to add=ColorBands", "click", "Add Modifier",
+            string output = project.RunChecked("inspect", Planet + "#Modifiers/Noise", "pick", "Select a modifier to add=ColorBands", "click", "Add Modifier",
                 "show", Planet + "#Modifiers");
             Assert.Contains("[Popup] Pass: Data {Height|Color|Biome|Data}", output);
             string shown = Shown(output, Planet + "#Modifiers");
@@ -109,7 +109,7 @@ namespace Tests
         {
             using var project = PlanetProject();
             string noise = Planet + "#Modifiers/Noise";
-            string output = Run(project, "inspect", noise, "type", "Octaves=3", "click", "Enabled", "click", "Random Seed", "show", noise,
+            string output = project.RunChecked("inspect", noise, "type", "Octaves=3", "click", "Enabled", "click", "Random Seed", "show", noise,
                 "click", "Randomize", "show", noise);
             Assert.Contains("[Int] Octaves: 1\n[Int] Data Index: 0\n[Toggle] Enabled: False\n[Button] Random Seed", output);
             Assert.Contains("[Int] Octaves: 3\n[Float] Lacunarity: 2\n[Float] Persistence: 0.5\n[Int] Data Index: 0\n[Toggle] Enabled: True\n[Int] Seed: ", output);
@@ -126,7 +126,7 @@ namespace Tests
         public void CratersInspector_DrawsOwnFields_ThenNoiseUnderCraterNoiseFoldout()
         {
             using var project = PlanetProject();
-            string output = Run(project, "inspect", Planet + "#Modifiers/Craters", "click", "Crater Noise");
+            string output = project.RunChecked("inspect", Planet + "#Modifiers/Craters", "click", "Crater Noise");
             string[] passes = Regex.Split(output, @"# Inspector: Craters \(Craters\)\n").Skip(1).ToArray();
             Assert.StartsWith("[Text] Name: \n[Int] Order: 0\n[Popup] Pass: Height {Height|Color|Biome|Data}\n[Int] Crater Count: 50\nRadius Range\n[Float] Min: 0.01\n[Float] Max: 0.05\n[Float] Depth: 0.2\n[Float] Rim Height: 0.05\nFoldout ▸ Crater Noise\n  [Popup]", passes[0]);
             Assert.Contains("Foldout ▾ Crater Noise\n[Popup] Noise Type: Perlin {Perlin|Simplex|Cellular}\n[Int] Seed: 0", passes[1]);
@@ -137,7 +137,7 @@ namespace Tests
         {
             using var project = PlanetProject();
             string bands = Planet + "#Modifiers/Bands";
-            string output = Run(project, "inspect", bands, "click", "Color Bands", "click", "Random Color Bands Generation", "click", "Generate Random Color Bands", "show", bands);
+            string output = project.RunChecked("inspect", bands, "click", "Color Bands", "click", "Random Color Bands Generation", "click", "Generate Random Color Bands", "show", bands);
             Assert.Contains("[Int] Data Index: 0\n[Float] Min Input Value: 0\n[Float] Max Input Value: 1\nFoldout ▸ Color Bands\nFoldout ▸ Random Color Bands Generation", output);
             Assert.Contains("[List] Color Bands (size 2)", output);
             Assert.Contains("[List] Random Color Bands (size 1)", output);
@@ -149,7 +149,7 @@ namespace Tests
         public void VectorPropertyDrawer_DrawsOneNumberPerComponent_AndWritesEdits()
         {
             using var project = ModProject();
-            string output = Run(project, "load", "inspect", "Assets/Mod.prefab", "type", "Position 2/Y=1.5", "type", "Cell 2/X=3", "type", "Position 3/Z=-2.25",
+            string output = project.RunChecked("load", "inspect", "Assets/Mod.prefab", "type", "Position 2/Y=1.5", "type", "Cell 2/X=3", "type", "Position 3/Z=-2.25",
                 "type", "Cell 3/Y=4", "type", "Position 4/W=5.5", "type", "Rotation/W=0.5", "show", "Assets/Mod.prefab");
             Assert.Contains("Position 3\n[Float] X: 0\n[Float] Y: 0\n[Float] Z: 0\nCell 3\n[Int] X: 0\n[Int] Y: 0\n[Int] Z: 0\nPosition 4\n", output);
             Assert.Contains("Rotation\n[Float] X: 0\n[Float] Y: 0\n[Float] Z: 0\n[Float] W: 0.5\n", output);
@@ -161,7 +161,7 @@ namespace Tests
         public void MinMaxReadOnlyAndTextureDrawers_DrawAndWriteFields_ClampingMinAboveMax()
         {
             using var project = ModProject();
-            string output = Run(project, "load", "inspect", "Assets/Mod.prefab", "type", "Range/Min=8", "type", "Range/Max=-2", "type", "Limited/Min=5",
+            string output = project.RunChecked("load", "inspect", "Assets/Mod.prefab", "type", "Range/Min=8", "type", "Range/Max=-2", "type", "Limited/Min=5",
                 "click", "Textures", "click", "Normal Maps", "type", "_normalMaps._textures.Array.data[0].Specular=0.5", "show", "Assets/Mod.prefab");
             Assert.Contains("Range\n[Float] Min: 0\n[Float] Max: 0\nLimited\n[Float] Min: 1\n[Float] Max: 3\n0\n10\n[MinMax] 10: (1, 3)\nLocked: 7\nFoldout ▸ Textures\n", output);
             Assert.Contains("Foldout ▾ Textures\n[Float] Blend Start Distance: 100\n[Float] Blend End Distance: 1000\n[Float] Blend Exponent: 1\nTextures\nTiling\nStrength\n[Float]  : 2\n[Float]  : 1\n#", output);
@@ -186,13 +186,6 @@ namespace Tests
             project.Write("Assets/Mod.prefab", ModDump);
             project.Write("Library/ScriptAssemblies/TestModScripts.dll", File.ReadAllBytes(TestPaths.ModScriptsAssembly));
             return project;
-        }
-
-        private static string Run(EditorProject project, params string[] steps)
-        {
-            string output = project.Run(steps).Replace("\r\n", "\n");
-            Assert.True(project.ExitCode == 0, output);
-            return output;
         }
 
         /// <summary>The printout of the last "show" step for that asset.</summary>
