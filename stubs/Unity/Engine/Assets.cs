@@ -1,11 +1,12 @@
 // Stand-in for the Unity engine API (TextAsset, Texture2D, Mesh, MeshFilter, Renderer, Material, Shader, Camera,
-// Rendering.GraphicsSettings and the enums the editor code names): plain data objects. PNG decoding and encoding hand
-// on to the BigGustave package.
+// Rendering.GraphicsSettings and the enums the editor code names): plain data objects. Image decoding hands on to the
+// StbImageSharp package, PNG encoding to the BigGustave package.
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using BigGustave;
+using StbImageSharp;
 
 namespace UnityEngine
 {
@@ -65,26 +66,28 @@ namespace UnityEngine
             Array.Copy(colors, _pixels, colors.Length);
         }
 
-        /// Decodes a PNG (BigGustave) and takes its size; other data (JPG, BMP: no decoder here) returns false.
+        /// <summary>Decodes PNG, JPG or BMP data (StbImageSharp) and takes its size; data that cannot be decoded returns false
+        /// and leaves an 8x8 placeholder, as Unity does.</summary>
         public bool LoadImage(byte[] data, bool markNonReadable = false)
         {
-            Png png;
+            ImageResult image;
             try
             {
-                png = Png.Open(data, (IChunkVisitor)null);
+                image = ImageResult.FromMemory(data, ColorComponents.RedGreenBlueAlpha);
             }
             catch (Exception)
             {
+                this.Reinitialize(8, 8);
                 return false;
             }
 
-            this.Reinitialize(png.Width, png.Height);
-            for (int y = 0; y < png.Height; y++)
+            this.Reinitialize(image.Width, image.Height);
+            for (int y = 0; y < image.Height; y++)
             {
-                for (int x = 0; x < png.Width; x++)
+                for (int x = 0; x < image.Width; x++)
                 {
-                    Pixel p = png.GetPixel(x, png.Height - 1 - y);
-                    _pixels[y * png.Width + x] = new Color(p.R / 255f, p.G / 255f, p.B / 255f, png.HasAlphaChannel ? p.A / 255f : 1f);
+                    int i = ((image.Height - 1 - y) * image.Width + x) * 4;
+                    _pixels[y * image.Width + x] = new Color(image.Data[i] / 255f, image.Data[i + 1] / 255f, image.Data[i + 2] / 255f, image.Data[i + 3] / 255f);
                 }
             }
 

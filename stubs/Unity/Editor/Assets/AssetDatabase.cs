@@ -270,13 +270,7 @@ public static class AssetDatabase
                 Postprocessors.RunHook(path, importer, "OnPreprocessTexture");
                 Texture2D tex = existing?.Main as Texture2D ?? new Texture2D(2, 2, TextureFormat.RGBA32, 0, false);
                 tex.name = name;
-                byte[] data = File.ReadAllBytes(path);
-                if (!tex.LoadImage(data))
-                {
-                    // No JPG/BMP decoder in the stand-in: the size comes from the header, the pixels stay blank.
-                    (int w, int h) = ImageSize(data);
-                    tex.Reinitialize(w, h);
-                }
+                tex.LoadImage(File.ReadAllBytes(path));
 
                 Entry e = existing ?? Register(path, tex);
                 Postprocessors.RunHook(path, importer, "OnPostprocessTexture", tex);
@@ -305,25 +299,6 @@ public static class AssetDatabase
         {
             Stamp(path);
         }
-    }
-
-    private static (int, int) ImageSize(byte[] d)
-    {
-        if (d.Length > 26 && d[0] == 'B' && d[1] == 'M')
-        {
-            return (BitConverter.ToInt32(d, 18), Math.Abs(BitConverter.ToInt32(d, 22)));
-        }
-
-        for (int i = 2; d.Length > 10 && d[0] == 0xFF && d[1] == 0xD8 && i + 9 < d.Length && d[i] == 0xFF; i += 2 + ((d[i + 2] << 8) | d[i + 3]))
-        {
-            int marker = d[i + 1];
-            if (marker >= 0xC0 && marker <= 0xCF && marker != 0xC4 && marker != 0xC8 && marker != 0xCC)
-            {
-                return ((d[i + 7] << 8) | d[i + 8], (d[i + 5] << 8) | d[i + 6]);
-            }
-        }
-
-        return (2, 2);
     }
 
     // ---- finding

@@ -196,10 +196,11 @@ namespace UnityEditor
         public static string OpenFilePanel(string title, string directory, string extension) => Panel(title, "");
         public static string OpenFilePanelWithFilters(string title, string directory, string[] filters) => Panel(title, "");
 
-        /// <summary>Returns a project-relative path (default: path/defaultName.extension), or "" when cancelled.</summary>
+        /// <summary>Returns a project-relative path (default: path/defaultName, with .extension unless it ends with it), or "" when cancelled.</summary>
         public static string SaveFilePanelInProject(string title, string defaultName, string extension, string message, string path)
         {
-            string chosen = Panel(title, (string.IsNullOrEmpty(path) ? "Assets" : path.TrimEnd('/')) + "/" + defaultName + "." + extension);
+            string fileName = defaultName.EndsWith("." + extension, StringComparison.OrdinalIgnoreCase) ? defaultName : defaultName + "." + extension;
+            string chosen = Panel(title, (string.IsNullOrEmpty(path) ? "Assets" : path.TrimEnd('/')) + "/" + fileName);
             return Path.IsPathRooted(chosen) ? Path.GetRelativePath(Directory.GetCurrentDirectory(), chosen).Replace('\\', '/') : chosen;
         }
     }
