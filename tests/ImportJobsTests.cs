@@ -190,13 +190,14 @@ namespace Tests
         {
             using var project = new EditorProject();
             project.Write(Meshes + "Wing.obj", "v 0 0 0\nv 1 0 0\nv 0 1 0\no Hull\nusemtl A\nf 1 2 3\nusemtl B\nf 3 2 1\nusemtl C\nf 1 3 2\no Hull_Collider\nf 1 2 3\n");
+            project.Write(Meshes + "Wing.obj.meta", JsonSerializer.Serialize(new { userData = "<PartModelData><PartMeshData id='Hull' submeshCount='3' antiDistortion='true' /></PartModelData>" }));
 
             string output = project.Run("menu", EditorProject.MenuPath("CreatePartModelImportDataSet"), "inspect", ImportData, "click", "Add Model", "click", "Models",
                 "click", "[new]", "type", "Model=" + Meshes + "Wing.obj", "click", "Meshes", "click", "Hull", "click", "Hull_Collider");
 
             Assert.Equal(0, project.ExitCode);
             string[] rows = output.Substring(output.LastIndexOf("Foldout ▾ Hull\n", StringComparison.Ordinal)).Split('\n').Select(l => l.Trim()).ToArray();
-            Assert.Equal(new[] { "Foldout ▾ Hull", "[Toggle] Is Collider: False", "[Toggle] Anti Distortion: False", "[Int] Subpart Id: 0",
+            Assert.Equal(new[] { "Foldout ▾ Hull", "[Toggle] Is Collider: False", "[Toggle] Anti Distortion: True", "[Int] Subpart Id: 0",
                 "[Popup] Submesh 0: Primary {Primary|Trim 1|Trim 2|Trim 3}", "[Popup] Submesh 1: Trim 1 {Primary|Trim 1|Trim 2|Trim 3}",
                 "[Popup] Submesh 2: Trim 2 {Primary|Trim 1|Trim 2|Trim 3}", "[Text] Sort Order Override:",
                 "Foldout ▾ Hull_Collider", "[Toggle] Is Collider: True", "[Object] Model: Wing (GameObject)" }, rows.Take(11));
@@ -228,10 +229,14 @@ namespace Tests
         public void DetailTextureBuilder_WritesTheDetailImageToRed_WithGreenBlueHalfAndAlphaOne()
         {
             using var project = new EditorProject();
-            project.Write("Source/hull.png", Png(1024, (x, y) => (byte)(x ^ y)));
+            var grey = new byte[1024 * 1024];
+            for (int i = 0; i < grey.Length; i++)
+                grey[i] = (byte)((i % 1024 + i / 1024) / 8);
+            using (var jpg = File.Create(project.PathOf("hull.jpg")))
+                new StbImageWriteSharp.ImageWriter().WriteJpg(grey, 1024, 1024, StbImageWriteSharp.ColorComponents.Grey, jpg, 95);
             Directory.CreateDirectory(project.PathOf(Parts + "Textures/Detail"));
 
-            string output = project.Run("window", "PartDetailTextureBuilderWindow", "click", "Browse", "answer", project.PathOf("Source/hull.png"),
+            string output = project.Run("window", "PartDetailTextureBuilderWindow", "click", "Browse", "answer", project.PathOf("hull.jpg"),
                 "click", "Build Detail Texture");
 
             Assert.Equal(0, project.ExitCode);
@@ -241,7 +246,10 @@ namespace Tests
             Assert.Equal((1024, 1024), (png.Width, png.Height));
             for (int y = 0; y < 1024; y += 7)
                 for (int x = 0; x < 1024; x += 3)
-                    Assert.Equal(((byte)(x ^ y), (byte)128, (byte)128, (byte)255), (png.GetPixel(x, y).R, png.GetPixel(x, y).G, png.GetPixel(x, y).B, png.GetPixel(x, y).A));
+                {
+                    Assert.InRange(png.GetPixel(x, y).R - (x + y) / 8, -4, 4);
+                    Assert.Equal(((byte)128, (byte)128, (byte)255), (png.GetPixel(x, y).G, png.GetPixel(x, y).B, png.GetPixel(x, y).A));
+                }
         }
 
         [Fact]
@@ -257,6 +265,11 @@ namespace Tests
             Assert.Equal(1, project.ExitCode);
             Assert.Contains("Input texture did not have the correct width or height (1024 x 1024).", output);
             Assert.False(project.Exists(Parts + "Textures/Detail/small.png"));
+
+            project.Write("Source/notes.png", "not an image");
+            output = project.Run("window", "PartDetailTextureBuilderWindow", "click", "Browse", "answer", project.PathOf("Source/notes.png"), "click", "Build Detail Texture");
+            Assert.Contains("Input texture did not have the correct width or height (1024 x 1024).", output);
+            Assert.False(project.Exists(Parts + "Textures/Detail/notes.png"));
 
             output = project.Run("window", "PartDetailTextureBuilderWindow", "type", "Texture Name= ", "click", "Build Detail Texture");
 

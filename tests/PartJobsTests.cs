@@ -196,7 +196,7 @@ namespace Tests
             {
                 "inspect", Fan, "pick", "Add Modifiers=Booster", "click", "Add", "click", "Add Designer Part", "click", "Add Attach Point", "inspect", Fan, "click", "Save Part",
             }));
-            Assert.Contains("[Popup] Add Modifiers: --Select Modifier to Add-- {--Select Modifier to Add--|Booster|---------------------|Config", output);
+            Assert.Contains("[Popup] Add Modifiers: --Select Modifier to Add-- {--Select Modifier to Add--|Booster|---------------------|Config|FuelTank}\n", output);
             output = project.RunChecked("load", "show", Fan);
             Assert.Contains("GameObject DesignerPart2", output);
             Assert.Contains("GameObject AttachPoint2", output);
@@ -233,6 +233,12 @@ namespace Tests
             var partType = XElement.Parse(project.Read("Assets/Resources/Craft/Parts/Definitions/Tank2.xml")).Element("PartType");
             Assert.Equal("Craft/Parts/Prefabs/Nose1.prefab", (string)partType.Attribute("prefabPath"));
             Assert.False(project.Exists("Assets/Resources/Craft/Parts/Prefabs/Tank2.prefab"));
+
+            // Outside a mod project the menu lists the prefabs of the resources folder.
+            Directory.Delete(project.PathOf("Assets/ModTools"), true);
+            project.Write("Assets/Resources/Craft/Parts/Prefabs/Wing.prefab", project.Read(Tank2));
+            output = project.RunChecked("inspect", Tank2 + "#Prefab", "pick", "Select Stock Prefab=Wing");
+            Assert.Contains("[Text] Prefab Path: Craft/Parts/Prefabs/Wing.prefab", output);
         }
 
         [Fact]

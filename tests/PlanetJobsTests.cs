@@ -38,7 +38,7 @@ namespace Tests
         public void SolarSystemInspector_SavesXmlToAnsweredPath_AndLoadsXmlBack()
         {
             using var project = PlanetProject();
-            project.RunChecked("inspect", Planet, "click", "Save as XML", "answer", "Assets/Resources/SolarSystems/Sol.xml");
+            project.RunChecked("inspect", Planet, "click", "Save as XML", "answer", "ok");
             var xml = XElement.Parse(project.Read("Assets/Resources/SolarSystems/Sol.xml").TrimStart('\uFEFF'));
             Assert.Equal("Sol", (string)xml.Attribute("name"));
             Assert.Equal(new[] { "Sun:5:", "Earth:1:Sun" }, xml.Elements("CelestialBody").Select(b => $"{b.Attribute("name").Value}:{b.Attribute("radius").Value}:{(string)b.Attribute("parent")}"));

@@ -78,11 +78,11 @@ namespace ModApi.Editor.Craft.Parts
 			}
 			else
 			{
-				const string resourcePrefabsPath = "Assets\\Resources\\Craft\\Parts\\Prefabs\\";
+				const string resourcePrefabsPath = "Assets/Resources/Craft/Parts/Prefabs/";
 
 				var dir = new DirectoryInfo(resourcePrefabsPath);
-				// Three parents up from the prefab folder is the project root, so removing it
-				// leaves a path like "Assets/Resources/Craft/Parts/Prefabs/X.prefab".
+				// Three parents up from the prefab folder is the Resources folder, so removing it
+				// leaves a path like "Craft/Parts/Prefabs/X.prefab".
 				string absoluteResourcePrefabsPath = dir.Parent.Parent.Parent.FullName;
 				var files = dir.GetFiles("*.prefab");
 

@@ -88,11 +88,12 @@ namespace ModApi.Editor.Craft.Parts
             }
 
             this._id = Mesh.name;
-            // Only the first Refresh copies the collider flag and sort order from the importer
-            // data. Later calls keep whatever the designer has set since.
+            // Only the first Refresh copies the collider flag, anti-distortion and sort order from
+            // the importer data. Later calls keep whatever the designer has set since.
             if (!_initialized)
             {
                 _isCollider = isCollider;
+                _antiDistortion = antiDistortion;
                 _sortOrderOverride = StripInvalidCharactersForSortOrderOverride(sortOrderOverride, submeshCount);
             }
 

@@ -20,9 +20,6 @@ namespace ModApi.Craft.Parts
         [SerializeField]
         private string _name = string.Empty;
 
-        [SerializeField]
-        private string _description = string.Empty;
-
         [NonSerialized]
         private string _prefabPath;
 
@@ -102,9 +99,6 @@ namespace ModApi.Craft.Parts
     {
         [SerializeField]
         private string _name = string.Empty;
-
-        [SerializeField]
-        private string _description = string.Empty;
 
         public DesignerPart()
         {

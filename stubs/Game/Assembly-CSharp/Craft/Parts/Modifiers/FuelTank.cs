@@ -1,4 +1,4 @@
-// Stand-in for the game's API assembly (ModApi): a stock part modifier that the API assembly defines beside the main assembly's.
+// Stand-in for the game's main assembly (Assembly-CSharp): a stock part modifier that the main assembly defines beside the API assembly's.
 namespace ModApi.Craft.Parts.Modifiers
 {
     using System;
@@ -6,16 +6,13 @@ namespace ModApi.Craft.Parts.Modifiers
     using UnityEngine;
 
     /// <summary>
-    /// The fuel a part holds, written as &lt;FuelTank capacity fuelType/&gt;.
+    /// The fuel a part holds, written as &lt;FuelTank capacity/&gt;.
     /// </summary>
     [Serializable]
     public class FuelTankData : PartModifierData<FuelTankScript>
     {
         [SerializeField]
         private float _capacity = 100f;
-
-        [SerializeField]
-        private string _fuelType = "Jet";
     }
 
     /// <summary>

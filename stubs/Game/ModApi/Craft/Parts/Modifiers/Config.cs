@@ -1,4 +1,4 @@
-// Stand-in for the game's main assembly (Assembly-CSharp): the stock Config part modifier, which every part has.
+// Stand-in for the game's API assembly (ModApi): the stock Config part modifier, which every part has.
 namespace ModApi.Craft.Parts.Modifiers
 {
     using System;
