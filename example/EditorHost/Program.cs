@@ -15,35 +15,14 @@ namespace EditorHost
 {
     public static class Program
     {
-        const string Usage = @"usage: dotnet run --project example/EditorHost -- STEP...   (run in a Unity project folder)
-One run is one editor session; steps run in order:
-  load                   load Library/ScriptAssemblies/*.dll, run [InitializeOnLoad] static constructors
-  menu ""<menu path>""     run the [MenuItem] method with that path (a window it opens is drawn)
-  select <asset>[#child/path]   select an asset (or a child object of a prefab; a prefab open in Prefab Mode
-                         gives its stage's contents)
-  window <TypeName>      open (GetWindow) and draw an EditorWindow
-  inspect <asset>[#child/path]  select it and draw its inspector(s): the [CustomEditor] of the object or of each
-                         component of a GameObject, else the default inspector
-  click ""<label>""        queue a click on a button, toggle, foldout, dropdown, menu item or list +/-
-  type ""<label>=<text>""  queue text for a text/number/vector/object field
-  pick ""<label>=<option>"" queue a popup option, a dropdown's menu item or a reorderable list's element index
-  answer <ok|cancel|path>  queue the answer to the next dialog or file panel
-  import <path>...       AssetDatabase.ImportAsset each path, as one import batch
-  show <asset>[#child]   print the object: serialized fields, children, components; meshes' counts
-Queued click/type/pick go to the window or inspector drawn last: it is drawn again (acting passes, then the printed
-pass) before the next non-input step or at the end of the run. If nothing was drawn yet, the next window/inspect
-step takes them. A label may be qualified by the heading above it (""Heading/Label"") or, for a serialized field,
-be its property path. After each step the editor is ticked (package requests, EditorApplication.update,
-delayCall) until idle: nothing pending and no update handler left, at most 200 ticks. The run ends by saving the
-project (changed assets are written), as the editor does when it quits.
-Each other step is echoed as ""> step args"". Exit code 1 when a step fails (unknown menu path, type or asset; an
-input no control took; an exception out of editor code), 2 (with this text) when there are no steps or a step is malformed.";
+        private const string Usage = @"usage: dotnet run --project example/EditorHost -- STEP...   (run in a Unity project folder)
+Steps: load, menu, select, window, inspect, click, type, pick, answer, import, show; see the README (Running the editor tools).";
 
-        static readonly string[] Steps = { "load", "menu", "select", "window", "inspect", "click", "type", "pick", "answer", "import", "show" };
-        static EditorWindow _window;
-        static List<Editor> _editors;
+        private static readonly string[] Steps = { "load", "menu", "select", "window", "inspect", "click", "type", "pick", "answer", "import", "show" };
+        private static EditorWindow _window;
+        private static List<Editor> _editors;
 
-        sealed class StepFailed : Exception
+        private sealed class StepFailed : Exception
         {
             public StepFailed(string message) : base(message) { }
         }
@@ -56,7 +35,10 @@ input no control took; an exception out of editor code), 2 (with this text) when
                 string step = args[i++];
                 var values = new List<string>();
                 while (step != "load" && i < args.Length && (values.Count == 0 || (step == "import" && !Steps.Contains(args[i]))))
+                {
                     values.Add(args[i++]);
+                }
+
                 int eq = values.FirstOrDefault()?.IndexOf('=') ?? -1;
                 if (!Steps.Contains(step) || (step != "load" && values.Count == 0) || ((step == "type" || step == "pick") && eq <= 0))
                 {
@@ -82,7 +64,10 @@ input no control took; an exception out of editor code), 2 (with this text) when
                 {
                     current = step;
                     if (Queue(step, values.FirstOrDefault()))
+                    {
                         continue;
+                    }
+
                     Flush(ref current);
                     Console.WriteLine("> " + step + (values.Count > 0 ? " " + string.Join(" ", values) : ""));
                     Run(step, values.FirstOrDefault(), values);
@@ -94,22 +79,31 @@ input no control took; an exception out of editor code), 2 (with this text) when
                 AssetDatabase.SaveAssets();
                 Tick();
                 if (EditorHostInput.HasPendingInput)
+                {
                     throw new StepFailed("no window or inspector was drawn to take the queued input");
+                }
+
                 var answers = EditorHostInput.TakeUnusedAnswers();
                 if (answers.Length > 0)
+                {
                     throw new StepFailed("no dialog took the answer(s): " + string.Join(", ", answers));
+                }
+
                 return 0;
             }
             catch (Exception e)
             {
                 while (e is TargetInvocationException || e is TypeInitializationException)
+                {
                     e = e.InnerException;
+                }
+
                 Console.WriteLine(e is StepFailed ? $"error: {current}: {e.Message}" : $"error: {current}: exception out of editor code: {e}");
                 return 1;
             }
         }
 
-        static bool Queue(string step, string value)
+        private static bool Queue(string step, string value)
         {
             int eq = value?.IndexOf('=') ?? -1;
             switch (step)
@@ -122,15 +116,21 @@ input no control took; an exception out of editor code), 2 (with this text) when
             }
         }
 
-        static void Run(string step, string value, List<string> values)
+        private static void Run(string step, string value, List<string> values)
         {
             switch (step)
             {
                 case "load":
                     if (Directory.Exists("Library/ScriptAssemblies"))
+                    {
                         LoadAssemblies(Directory.GetFiles("Library/ScriptAssemblies", "*.dll"));
+                    }
+
                     foreach (var type in EditorTypes().Where(t => t.IsDefined(typeof(InitializeOnLoadAttribute), false)))
+                    {
                         RuntimeHelpers.RunClassConstructor(type.TypeHandle);
+                    }
+
                     break;
                 case "menu":
                     var method = EditorTypes().SelectMany(t => t.GetMethods(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
@@ -171,7 +171,10 @@ input no control took; an exception out of editor code), 2 (with this text) when
                         foreach (string path in values)
                         {
                             if (!File.Exists(path) && !Directory.Exists(path))
+                            {
                                 throw new StepFailed("no such asset " + path);
+                            }
+
                             AssetDatabase.ImportAsset(path, ImportAssetOptions.ForceUpdate);
                         }
                     }
@@ -183,62 +186,78 @@ input no control took; an exception out of editor code), 2 (with this text) when
                 case "show":
                     Show(Resolve(value), value, 0);
                     if (!value.Contains('#'))
+                    {
                         foreach (var mesh in AssetDatabase.LoadAllAssetsAtPath(value).OfType<Mesh>())
+                        {
                             Show(mesh, null, 1);
+                        }
+                    }
+
                     break;
             }
         }
 
         /// <summary>Draws the current window or inspectors (acting passes for queued input, then the printed pass).</summary>
-        static void Draw()
+        private static void Draw()
         {
             string[] left = _window != null ? EditorHostInput.DrawWindow(_window) : EditorHostInput.DrawInspectors(_editors);
             if (left.Length > 0)
+            {
                 throw new StepFailed("no control took " + string.Join(", ", left));
+            }
         }
 
         /// <summary>Queued clicks/texts/picks go to the window or inspector drawn last.</summary>
-        static void Flush(ref string step)
+        private static void Flush(ref string step)
         {
             string next = step;
             step = "input";
             if (EditorHostInput.HasPendingInput && (_window != null || _editors != null))
+            {
                 Draw();
+            }
+
             step = next;
         }
 
-        static void Release()
+        private static void Release()
         {
             if (_editors != null)
+            {
                 EditorHostInput.ReleaseEditors(_editors);
+            }
+
             _editors = null;
             _window = null;
         }
 
         /// <summary>Ticks the editor until idle: no package request or delayCall pending and no update handler left (at most 200 ticks).</summary>
-        static void Tick()
+        private static void Tick()
         {
             for (int i = 0; i < 200 && (EditorHostInput.Tick() || EditorApplication.update != null); i++) { }
         }
 
-        static void LoadAssemblies(IEnumerable<string> files)
+        private static void LoadAssemblies(IEnumerable<string> files)
         {
             var loaded = new HashSet<string>(AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetName().Name));
             foreach (string file in files)
             {
                 string name = Path.GetFileNameWithoutExtension(file);
                 if (loaded.Contains(name) || IsSystem(name))
+                {
                     continue;
+                }
+
                 try { Assembly.LoadFrom(Path.GetFullPath(file)); }
                 catch (BadImageFormatException) { }
             }
         }
 
-        static bool IsSystem(string name) => new[] { "System", "Microsoft", "netstandard", "mscorlib", "xunit", "testhost", "NuGet", "Newtonsoft" }
+        private static bool IsSystem(string name) => new[] { "System", "Microsoft", "netstandard", "mscorlib" }
             .Any(p => name.StartsWith(p, StringComparison.Ordinal));
 
         /// <summary>Types of the loaded non-system assemblies (the editor code, the stand-ins and the project's scripts).</summary>
-        static IEnumerable<Type> EditorTypes() => AppDomain.CurrentDomain.GetAssemblies()
+        private static IEnumerable<Type> EditorTypes() => AppDomain.CurrentDomain.GetAssemblies()
             .Where(a => !a.IsDynamic && !IsSystem(a.GetName().Name))
             .SelectMany(a =>
             {
@@ -247,24 +266,30 @@ input no control took; an exception out of editor code), 2 (with this text) when
             });
 
         /// <summary>The asset at path, or the child GameObject named by "#a/b" under it.</summary>
-        static Object Resolve(string value)
+        private static Object Resolve(string value)
         {
             string[] parts = value.Split('#');
             // A prefab open in Prefab Mode (AssetDatabase.OpenAsset) is edited in its stage: its path names the stage's contents.
             var stage = UnityEditor.Experimental.SceneManagement.PrefabStageUtility.GetCurrentPrefabStage();
             var obj = (stage?.assetPath == parts[0] ? stage.prefabContentsRoot : null) ?? AssetDatabase.LoadAssetAtPath<Object>(parts[0]) ?? throw new StepFailed("no asset at " + parts[0]);
             if (parts.Length == 1)
+            {
                 return obj;
+            }
+
             var transform = (obj as GameObject)?.transform ?? throw new StepFailed(parts[0] + " is not a GameObject");
             foreach (string name in parts[1].Split('/'))
+            {
                 transform = transform.Cast<Transform>().FirstOrDefault(c => c.name == name) ?? throw new StepFailed("no child " + parts[1] + " in " + parts[0]);
+            }
+
             return transform.gameObject;
         }
 
-        static void Line(int depth, string text) => Console.WriteLine(new string(' ', 2 * depth) + text);
+        private static void Line(int depth, string text) => Console.WriteLine(new string(' ', 2 * depth) + text);
 
         /// <summary>Prints an object: "Type name", its serialized fields, and for a GameObject its components and children.</summary>
-        static void Show(Object obj, string path, int depth)
+        private static void Show(Object obj, string path, int depth)
         {
             switch (obj)
             {
@@ -273,20 +298,21 @@ input no control took; an exception out of editor code), 2 (with this text) when
                     var counts = Enumerable.Range(0, 2).Select(c => { mesh.GetUVs(c, uvs); return $"uv{c} {uvs.Count}"; });
                     Line(depth, $"Mesh {mesh.name}: {mesh.vertexCount} vertices, {string.Join(", ", counts)}, {mesh.subMeshCount} submeshes");
                     for (int s = 0; s < mesh.subMeshCount; s++)
+                    {
                         Line(depth + 1, $"submesh {s}: " + string.Join(" ", mesh.GetTriangles(s).Take(48)) + (mesh.GetTriangles(s).Length > 48 ? " ..." : ""));
+                    }
+
                     mesh.GetUVs(0, uvs);
                     Line(depth + 1, "uv0: " + string.Join(" ", uvs.Take(16)) + (uvs.Count > 16 ? " ..." : ""));
-                    return;
-                case TextAsset text:
-                    Line(depth, $"TextAsset {text.name} ({text.text.Length} chars)");
-                    foreach (string line in text.text.Split('\n'))
-                        Line(depth + 1, line.TrimEnd('\r'));
                     return;
                 case Texture2D texture:
                     Line(depth, $"Texture2D {texture.name}: {texture.width}x{texture.height}");
                     if (AssetImporter.GetAtPath(AssetDatabase.GetAssetPath(texture)) is TextureImporter ti)
+                    {
                         Line(depth + 1, $"importer: {ti.textureType}, sRGB {ti.sRGBTexture}, readable {ti.isReadable}, mipmaps {ti.mipmapEnabled}, max size {ti.maxTextureSize}, "
                             + $"{ti.textureCompression}, alpha {ti.alphaSource}, convert to normal map {ti.convertToNormalmap}");
+                    }
+
                     return;
                 case GameObject go:
                     Line(depth, $"GameObject {go.name}" + (path == null ? "" : " (" + path + ")"));
@@ -296,7 +322,10 @@ input no control took; an exception out of editor code), 2 (with this text) when
                         Fields(component, depth + 2);
                     }
                     foreach (Transform child in go.transform)
+                    {
                         Show(child.gameObject, null, depth + 1);
+                    }
+
                     return;
                 default:
                     Line(depth, $"{obj.GetType().Name} {obj.name}" + (path == null ? "" : " (" + path + ")"));
@@ -305,15 +334,16 @@ input no control took; an exception out of editor code), 2 (with this text) when
             }
         }
 
-        static void Fields(Object obj, int depth)
+        private static void Fields(Object obj, int depth)
         {
             var it = new SerializedObject(obj).GetIterator();
             for (bool enter = true; it.NextVisible(enter); enter = false)
-                if (it.propertyPath != "m_Script")
-                    Field(it.Copy(), depth);
+            {
+                Field(it.Copy(), depth);
+            }
         }
 
-        static void Field(SerializedProperty p, int depth, string name = null)
+        private static void Field(SerializedProperty p, int depth, string name = null)
         {
             name ??= p.name;
             var inv = CultureInfo.InvariantCulture;
@@ -342,14 +372,19 @@ input no control took; an exception out of editor code), 2 (with this text) when
             {
                 Line(depth, name + ": size " + p.arraySize);
                 for (int i = 0; i < p.arraySize; i++)
+                {
                     Field(p.GetArrayElementAtIndex(i), depth + 1, "[" + i + "]");
+                }
+
                 return;
             }
             Line(depth, name + ":");
             var child = p.Copy();
             string prefix = p.propertyPath + ".";
             for (bool ok = child.NextVisible(true); ok && child.propertyPath.StartsWith(prefix); ok = child.NextVisible(false))
+            {
                 Field(child.Copy(), depth + 1);
+            }
         }
     }
 }

@@ -53,7 +53,7 @@ namespace UnityEngine
             _pixels = Enumerable.Repeat(new Color(1, 1, 1, 1), w * h).ToArray();
         }
 
-        /// Rows bottom first, as in Unity.
+        /// <summary>Rows bottom first, as in Unity.</summary>
         public Color[] GetPixels() => (Color[])_pixels.Clone();
 
         public void SetPixels(Color[] colors)
@@ -66,8 +66,10 @@ namespace UnityEngine
             Array.Copy(colors, _pixels, colors.Length);
         }
 
-        /// <summary>Decodes PNG, JPG or BMP data (StbImageSharp) and takes its size; data that cannot be decoded returns false
-        /// and leaves an 8x8 placeholder, as Unity does.</summary>
+        /// <summary>
+        /// Decodes PNG, JPG or BMP data (StbImageSharp) and takes its size; data that cannot be decoded returns false
+        /// and leaves an 8x8 placeholder, as Unity does.
+        /// </summary>
         public bool LoadImage(byte[] data, bool markNonReadable = false)
         {
             ImageResult image;
@@ -144,7 +146,7 @@ namespace UnityEngine
             _submeshes[submesh] = (int[])tris.Clone();
         }
 
-        /// Fills the list (left empty when the channel holds no uvs).
+        /// <summary>Fills the list (left empty when the channel holds no uvs).</summary>
         public void GetUVs(int channel, List<Vector2> uvs) => Fill(uvs, _uvs[channel], v => new Vector2(v.x, v.y));
         public void GetUVs(int channel, List<Vector4> uvs) => Fill(uvs, _uvs[channel], v => v);
         public void SetUVs(int channel, List<Vector4> uvs) => _uvs[channel] = uvs?.ToList();
@@ -219,7 +221,7 @@ namespace UnityEngine.Rendering
         Vulkan = 21,
     }
 
-    /// The project's graphics settings object (ProjectSettings/GraphicsSettings.asset).
+    /// <summary>The project's graphics settings object (ProjectSettings/GraphicsSettings.asset).</summary>
     public sealed class GraphicsSettings : Object
     {
         [SerializeField]

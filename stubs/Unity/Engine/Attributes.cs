@@ -2,27 +2,28 @@
 // by the stand-in's SerializedObject and inspector.
 using System;
 
-namespace UnityEngine;
-
-[AttributeUsage(AttributeTargets.Field)]
-public sealed class SerializeField : Attribute
+namespace UnityEngine
 {
-}
+    [AttributeUsage(AttributeTargets.Field)]
+    public sealed class SerializeField : Attribute
+    {
+    }
 
-[AttributeUsage(AttributeTargets.Field)]
-public sealed class HideInInspector : Attribute
-{
-}
+    [AttributeUsage(AttributeTargets.Field)]
+    public sealed class HideInInspector : Attribute
+    {
+    }
 
-[AttributeUsage(AttributeTargets.Field, Inherited = true)]
-public abstract class PropertyAttribute : Attribute
-{
-}
+    [AttributeUsage(AttributeTargets.Field, Inherited = true)]
+    public abstract class PropertyAttribute : Attribute
+    {
+    }
 
-[AttributeUsage(AttributeTargets.Field, Inherited = true)]
-public class TooltipAttribute : PropertyAttribute
-{
-    public readonly string tooltip;
+    [AttributeUsage(AttributeTargets.Field, Inherited = true)]
+    public class TooltipAttribute : PropertyAttribute
+    {
+        public readonly string tooltip;
 
-    public TooltipAttribute(string tooltip) => this.tooltip = tooltip;
+        public TooltipAttribute(string tooltip) => this.tooltip = tooltip;
+    }
 }

@@ -44,7 +44,7 @@ namespace UnityEngine
 
         public T AddComponent<T>() where T : Component => (T)this.AddComponent(typeof(T));
 
-        /// Adds the component (no messages: in edit mode Unity sends none to ordinary scripts).
+        /// <summary>Adds the component (no messages: in edit mode Unity sends none to ordinary scripts).</summary>
         public Component AddComponent(Type componentType)
         {
             if (componentType == typeof(Transform))
@@ -157,7 +157,7 @@ namespace UnityEngine
             }
         }
 
-        /// With worldPositionStays the world position and rotation are kept, else the local ones.
+        /// <summary>With worldPositionStays the world position and rotation are kept, else the local ones.</summary>
         public void SetParent(Transform p, bool worldPositionStays)
         {
             Vector3 pos = this.position;
@@ -170,7 +170,7 @@ namespace UnityEngine
             }
         }
 
-        /// Moves the object under p (null: a root of the scene its old root was in).
+        /// <summary>Moves the object under p (null: a root of the scene its old root was in).</summary>
         internal void SetParentInternal(Transform p)
         {
             if (p == _parent)
@@ -200,7 +200,7 @@ namespace UnityEngine
             }
         }
 
-        /// A descendant by path of child names ("A/B").
+        /// <summary>A descendant by path of child names ("A/B").</summary>
         public Transform Find(string n)
         {
             Transform t = this;
@@ -230,7 +230,7 @@ namespace UnityEngine
 
 namespace UnityEngine.SceneManagement
 {
-    /// The root objects of one scene: the open scene, a prefab or model asset, a loaded prefab contents copy.
+    /// <summary>The root objects of one scene: the open scene, a prefab or model asset, a loaded prefab contents copy.</summary>
     internal sealed class SceneData
     {
         private static SceneData _active;

@@ -29,7 +29,7 @@ namespace UnityEngine
         /// <summary>While a property drawer draws: the property's label and path (its controls with that label answer to the path too).</summary>
         internal static (string label, string path) Drawn;
         internal static Rect LastRect;
-        static float _y;
+        private static float _y;
 
         internal static void BeginPass(bool showing)
         {
@@ -58,14 +58,18 @@ namespace UnityEngine
             var actions = AfterPass.ToArray();
             AfterPass.Clear();
             foreach (var action in actions)
+            {
                 action();
+            }
         }
 
         /// <summary>Prints a control's line, indented two spaces per row group and indent level, " (disabled)" when disabled.</summary>
         internal static void Line(string text)
         {
             if (Showing)
+            {
                 Console.WriteLine(new string(' ', 2 * Math.Max(0, Depth + IndentLevel)) + text + (GuiEnabled ? "" : " (disabled)"));
+            }
         }
 
         /// <summary>The rect a layout control gets: the next row of the page (width from GUILayout.Width).</summary>
@@ -81,7 +85,10 @@ namespace UnityEngine
         internal static string Resolve(string label, string fallback = null)
         {
             if (!string.IsNullOrEmpty(label))
+            {
                 return label;
+            }
+
             string prefix = Prefix;
             Prefix = null;
             return prefix ?? fallback ?? Heading ?? "";
@@ -91,11 +98,16 @@ namespace UnityEngine
         internal static void Label(string text)
         {
             if (string.IsNullOrEmpty(text))
+            {
                 return;
+            }
+
             Line(text);
             LastLabel = Prefix = text;
             if (Rows == 0)
+            {
                 Heading = text;
+            }
         }
 
         /// <summary>Takes the first queued click for label (only when enabled).</summary>
@@ -103,7 +115,7 @@ namespace UnityEngine
 
         internal static bool Pending(bool click, string label) => GuiEnabled && Queue.Any(i => i.Click == click && Matches(i, label, null));
 
-        static bool Matches(Input input, string label, string key) =>
+        private static bool Matches(Input input, string label, string key) =>
             input.Label == label || (Heading != null && input.Label == Heading + "/" + label) || (!string.IsNullOrEmpty(key) && input.Label == key)
             || (Drawn.path != null && Drawn.label == label && input.Label == Drawn.path);
 
@@ -124,7 +136,10 @@ namespace UnityEngine
         {
             string answer = Answers.FirstOrDefault();
             if (Answers.Count > 0)
+            {
                 Answers.RemoveAt(0);
+            }
+
             return answer;
         }
 
@@ -137,7 +152,9 @@ namespace UnityEngine
         internal static void EndDisabled()
         {
             if (Enabled.Count > 0)
+            {
                 GuiEnabled = Enabled.Pop();
+            }
         }
 
         internal static void BeginGroup()

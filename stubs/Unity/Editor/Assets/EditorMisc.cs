@@ -19,8 +19,10 @@ namespace UnityEditor
 
         public static CallbackFunction delayCall;
 
+        /// <summary>
         /// One editor tick: package requests made before it complete, then update, then the delayCall callbacks
         /// (cleared before they run). True while work is pending (package requests or new delay calls).
+        /// </summary>
         internal static bool Tick()
         {
             PackageManager.Client.Tick();
@@ -43,7 +45,7 @@ namespace UnityEditor
 
         public static Action selectionChanged;
 
-        /// Setting the selection raises selectionChanged.
+        /// <summary>Setting the selection raises selectionChanged.</summary>
         public static Object[] objects
         {
             get => _objects.Where(o => !Object.IsNull(o)).ToArray();
@@ -65,10 +67,10 @@ namespace UnityEditor
         }
     }
 
-    /// Actions happen at once; no undo history is kept.
+    /// <summary>Actions happen at once; no undo history is kept.</summary>
     public static class Undo
     {
-        /// Adds the component and marks the object changed (an asset's object is then written by SaveAssets).
+        /// <summary>Adds the component and marks the object changed (an asset's object is then written by SaveAssets).</summary>
         public static T AddComponent<T>(GameObject gameObject) where T : Component
         {
             T component = gameObject.AddComponent<T>();
@@ -77,15 +79,11 @@ namespace UnityEditor
         }
     }
 
-    /// The console (found by reflection by the editor code).
+    /// <summary>The console (found by reflection by the editor code).</summary>
     internal static class LogEntries
     {
         public static void Clear()
         {
-            lock (Debug.Entries)
-            {
-                Debug.Entries.Clear();
-            }
         }
     }
 
@@ -104,8 +102,10 @@ namespace UnityEditor
 
     public static class BuildPipeline
     {
+        /// <summary>
         /// Writes each bundle as a zip archive of its assets (entry = asset path; an asset held in memory as its text
         /// dump, else the file's bytes). A missing asset fails the build with an exception.
+        /// </summary>
         public static AssetBundleManifest BuildAssetBundles(string outputPath, AssetBundleBuild[] builds, BuildAssetBundleOptions assetBundleOptions, BuildTarget targetPlatform)
         {
             if (!Directory.Exists(outputPath))

@@ -51,8 +51,10 @@ namespace UnityEditor.PackageManager
 
         internal static bool Pending => Requests.Count > 0;
 
+        /// <summary>
         /// The manifest's dependencies, plus the packages embedded under Packages/ (and, with indirect dependencies,
         /// what their package.json files depend on).
+        /// </summary>
         public static ListRequest List(bool offlineMode, bool includeIndirectDependencies) => Queue(new ListRequest(), r =>
         {
             var packages = Dependencies(Manifest()).Select(d => new PackageInfo(d.Key, (string)d.Value)).ToList();
@@ -69,7 +71,7 @@ namespace UnityEditor.PackageManager
             r.Result = new PackageCollection(packages);
         });
 
-        /// Adds "name@version" to the manifest's dependencies (without a version only a listed package resolves).
+        /// <summary>Adds "name@version" to the manifest's dependencies (without a version only a listed package resolves).</summary>
         public static AddRequest Add(string identifier) => Queue(new AddRequest(), r =>
         {
             int at = identifier.IndexOf('@');
@@ -107,7 +109,7 @@ namespace UnityEditor.PackageManager
             return request;
         }
 
-        /// Completes the requests made before this tick.
+        /// <summary>Completes the requests made before this tick.</summary>
         internal static void Tick()
         {
             _tick++;

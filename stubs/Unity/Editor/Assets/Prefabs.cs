@@ -22,8 +22,10 @@ namespace UnityEditor
 
         public static GameObject SaveAsPrefabAsset(GameObject instanceRoot, string assetPath) => SaveAsPrefabAsset(instanceRoot, assetPath, out _);
 
+        /// <summary>
         /// Saves a copy of the tree (nested prefab instances keep their links) as the prefab at the path; an existing
         /// prefab asset keeps its root object. The root is named after the file.
+        /// </summary>
         public static GameObject SaveAsPrefabAsset(GameObject instanceRoot, string assetPath, out bool success)
         {
             success = false;
@@ -57,7 +59,7 @@ namespace UnityEditor
             return root;
         }
 
-        /// A copy of the prefab asset under the parent, linked to the asset.
+        /// <summary>A copy of the prefab asset under the parent, linked to the asset.</summary>
         public static Object InstantiatePrefab(Object assetComponentOrGameObject, Transform parent)
         {
             GameObject asset = assetComponentOrGameObject as GameObject ?? (assetComponentOrGameObject as Component)?.gameObject;
@@ -74,7 +76,7 @@ namespace UnityEditor
             return map[assetComponentOrGameObject];
         }
 
-        /// An editable copy of the prefab, alone in its own scene.
+        /// <summary>An editable copy of the prefab, alone in its own scene.</summary>
         public static GameObject LoadPrefabContents(string assetPath)
         {
             assetPath = AssetDatabase.Normalize(assetPath);
@@ -105,8 +107,10 @@ namespace UnityEditor
         public static bool IsPartOfPrefabAsset(Object componentOrGameObject) =>
             (componentOrGameObject as GameObject ?? (componentOrGameObject as Component)?.gameObject)?.transform.root.gameObject._scene?.IsAsset == true;
 
+        /// <summary>
         /// The prefab path of the nearest instance root at or above the object (for an object of a prefab asset: that
         /// asset's path); "" when there is none.
+        /// </summary>
         public static string GetPrefabAssetPathOfNearestInstanceRoot(Object instance)
         {
             for (Transform t = (instance as GameObject ?? (instance as Component)?.gameObject)?.transform; t != null; t = t.parent)
@@ -120,7 +124,7 @@ namespace UnityEditor
             return IsPartOfPrefabAsset(instance) ? AssetDatabase.GetAssetPath(instance) : string.Empty;
         }
 
-        /// Compares the instance's dump with its asset's (the root's name and position are default overrides).
+        /// <summary>Compares the instance's dump with its asset's (the root's name and position are default overrides).</summary>
         public static bool HasPrefabInstanceAnyOverrides(GameObject instanceRoot, bool includeDefaultOverrides)
         {
             if (!IsAnyPrefabInstanceRoot(instanceRoot) || !(AssetDatabase.LoadMainAssetAtPath(instanceRoot._prefabInstanceOf) is GameObject asset))
@@ -141,7 +145,7 @@ namespace UnityEditor
             return a.ToJsonString() != b.ToJsonString();
         }
 
-        /// Writes the instance back into its source prefab asset (keeping the asset root's name and position).
+        /// <summary>Writes the instance back into its source prefab asset (keeping the asset root's name and position).</summary>
         public static void ApplyPrefabInstance(GameObject instanceRoot, InteractionMode action)
         {
             if (!IsAnyPrefabInstanceRoot(instanceRoot) || !(AssetDatabase.GetEntry(instanceRoot._prefabInstanceOf) is AssetDatabase.Entry e) || !(e.Main is GameObject asset))
@@ -178,7 +182,7 @@ namespace UnityEditor
 
     public static class GameObjectUtility
     {
-        /// Reparents and resets the local transform; the child takes the parent's layer.
+        /// <summary>Reparents and resets the local transform; the child takes the parent's layer.</summary>
         public static void SetParentAndAlign(GameObject child, GameObject parent)
         {
             if (parent != null)
@@ -195,7 +199,7 @@ namespace UnityEditor
 
 namespace UnityEditor.Experimental.SceneManagement
 {
-    /// The open Prefab Mode: an editable copy of a prefab asset alone in its own scene.
+    /// <summary>The open Prefab Mode: an editable copy of a prefab asset alone in its own scene.</summary>
     public sealed class PrefabStage
     {
         internal PrefabStage(string path, GameObject root) => (this.assetPath, this.prefabContentsRoot) = (path, root);
@@ -215,11 +219,11 @@ namespace UnityEditor.Experimental.SceneManagement
 
         public static PrefabStage GetCurrentPrefabStage() => _current != null && !Object.IsNull(_current.prefabContentsRoot) ? _current : null;
 
-        /// The open stage if the object is part of its contents, else null.
+        /// <summary>The open stage if the object is part of its contents, else null.</summary>
         public static PrefabStage GetPrefabStage(GameObject gameObject) =>
             gameObject != null && GetCurrentPrefabStage()?.prefabContentsRoot == gameObject.transform.root.gameObject ? _current : null;
 
-        /// Opens Prefab Mode for an asset (AssetDatabase.OpenAsset of a prefab); the previous stage closes.
+        /// <summary>Opens Prefab Mode for an asset (AssetDatabase.OpenAsset of a prefab); the previous stage closes.</summary>
         internal static void Open(string path)
         {
             if (GetCurrentPrefabStage() != null)

@@ -37,19 +37,16 @@ namespace UnityEditor
     {
         public string menuItem;
         public bool validate;
-        public int priority;
         public MenuItem(string itemName, bool isValidateFunction, int priority)
         {
             menuItem = itemName;
             validate = isValidateFunction;
-            this.priority = priority;
         }
     }
 
     public sealed class MenuCommand
     {
-        public UnityEngine.Object context;
-        public MenuCommand(UnityEngine.Object inContext) => context = inContext;
+        public MenuCommand(UnityEngine.Object inContext) { }
     }
 
     /// <summary>Sends Unity's messages: the most-derived parameterless method of that name, any access.</summary>
@@ -59,7 +56,10 @@ namespace UnityEditor
         {
             var m = UnityEngine.Object.FindMessage(target.GetType(), message, 0);
             if (m == null)
+            {
                 return false;
+            }
+
             try { m.Invoke(target, null); }
             catch (TargetInvocationException e) { ExceptionDispatchInfo.Capture(e.InnerException).Throw(); }
             return true;
@@ -69,7 +69,7 @@ namespace UnityEditor
     public class Editor : ScriptableObject
     {
         internal UnityEngine.Object[] m_Targets = Array.Empty<UnityEngine.Object>();
-        SerializedObject _serializedObject;
+        private SerializedObject _serializedObject;
 
         public UnityEngine.Object target => m_Targets.Length > 0 ? m_Targets[0] : null;
         public UnityEngine.Object[] targets => m_Targets;
@@ -95,10 +95,19 @@ namespace UnityEditor
             var editors = PropertyGui.AllTypes().Where(t => typeof(Editor).IsAssignableFrom(t) && !t.IsAbstract)
                 .SelectMany(t => t.GetCustomAttributes<CustomEditor>(false).Select(a => (editor: t, attr: a))).ToList();
             foreach (bool fallback in new[] { false, true })
+            {
                 for (var b = type; b != null; b = b.BaseType)
+                {
                     foreach (var e in editors)
+                    {
                         if (e.attr.isFallback == fallback && e.attr.InspectedType == b && (b == type || e.attr.EditorForChildClasses))
+                        {
                             return e.editor;
+                        }
+                    }
+                }
+            }
+
             return null;
         }
     }
@@ -131,7 +140,10 @@ namespace UnityEditor
         public void Show()
         {
             if (Open.Contains(this))
+            {
                 return;
+            }
+
             Open.Add(this);
             Console.WriteLine("[Window opened] " + titleContent?.text);
         }
@@ -146,19 +158,24 @@ namespace UnityEditor
     {
         public delegate void MenuFunction2(object userData);
 
-        readonly List<(string text, bool on, Action action)> _items = new List<(string, bool, Action)>();
+        private readonly List<(string text, bool on, Action action)> _items = new List<(string, bool, Action)>();
 
         public void AddItem(GUIContent content, bool on, MenuFunction2 func, object userData) => _items.Add((content.text, on, () => func(userData)));
 
-        /// <summary>Prints "[Menu] a | ✓b" (✓: on); a queued pick "button=item" for the dropdown button drawn last, or a click
-        /// on an item, chooses it ("[Menu] chose item"); it runs after the GUI pass, as in Unity.</summary>
+        /// <summary>
+        /// Prints "[Menu] a | ✓b" (✓: on); a queued pick "button=item" for the dropdown button drawn last, or a click
+        /// on an item, chooses it ("[Menu] chose item"); it runs after the GUI pass, as in Unity.
+        /// </summary>
         public void DropDown(Rect position)
         {
             Console.WriteLine("[Menu] " + (_items.Count == 0 ? "(empty)" : string.Join(" | ", _items.Select(i => (i.on ? "✓" : "") + i.text))));
             string chosen = Imgui.Take(false, Imgui.LastDropdown, null, v => _items.Any(i => i.text == v))?.Value
                 ?? _items.FirstOrDefault(i => Imgui.TakeClick(i.text)).text;
             if (chosen == null)
+            {
                 return;
+            }
+
             Console.WriteLine("[Menu] chose " + chosen);
             Imgui.AfterPass.Add(_items.First(i => i.text == chosen).action);
         }
@@ -172,7 +189,9 @@ namespace UnityEditor
         public static void SetDirty(UnityEngine.Object target)
         {
             if (target != null)
+            {
                 DirtyObjects.Add(target);
+            }
         }
 
         /// <summary>Prints "[Dialog] title: message [ok] -> ok", or "-> (cancelled)" for a queued "cancel" (then false).</summary>
@@ -184,7 +203,7 @@ namespace UnityEditor
         }
 
         /// <summary>Prints "[Panel] title -> path": the queued path, "" for "cancel", else defaultPath.</summary>
-        static string Panel(string title, string defaultPath)
+        private static string Panel(string title, string defaultPath)
         {
             string answer = Imgui.TakeAnswer();
             string path = answer == "cancel" ? "" : answer == null || answer == "ok" ? defaultPath : answer;

@@ -9,7 +9,7 @@ namespace UnityEditor
     /// <summary>The value controls shared by EditorGUI, EditorGUILayout and PropertyField: "[Tag] label: value" lines.</summary>
     internal static class Controls
     {
-        static readonly CultureInfo Inv = CultureInfo.InvariantCulture;
+        private static readonly CultureInfo Inv = CultureInfo.InvariantCulture;
 
         internal static void Show(string tag, string label, string shown) =>
             Imgui.Line((tag == null ? "" : "[" + tag + "] ") + (label == "" ? "" : label + ": ") + shown);
@@ -37,7 +37,10 @@ namespace UnityEditor
         {
             Show("Toggle", label, value.ToString());
             if (Imgui.TakeClick(label, key))
+            {
                 return !value;
+            }
+
             return bool.Parse(Imgui.Take(false, label, key, s => bool.TryParse(s, out _))?.Value ?? value.ToString());
         }
 
@@ -68,13 +71,18 @@ namespace UnityEditor
             return v == null ? null : ParseFloats(v, values.Length);
         }
 
-        static float[] ParseFloats(string text, int n)
+        private static float[] ParseFloats(string text, int n)
         {
             string[] parts = text.Trim('(', ')', ' ').Split(new[] { ',', ';', ' ' }, StringSplitOptions.RemoveEmptyEntries);
             var result = new float[n];
             for (int i = 0; i < n; i++)
+            {
                 if (parts.Length != n || !float.TryParse(parts[i], NumberStyles.Float, Inv, out result[i]))
+                {
                     return null;
+                }
+            }
+
             return result;
         }
 
@@ -98,8 +106,8 @@ namespace UnityEditor
 
         public class IndentLevelScope : IDisposable
         {
-            readonly int _increment;
-            bool _disposed;
+            private readonly int _increment;
+            private bool _disposed;
 
             public IndentLevelScope(int increment)
             {
@@ -110,7 +118,10 @@ namespace UnityEditor
             public void Dispose()
             {
                 if (!_disposed)
+                {
                     indentLevel -= _increment;
+                }
+
                 _disposed = true;
             }
         }
@@ -142,7 +153,10 @@ namespace UnityEditor
         {
             float[] f = Controls.Floats("MinMax", Imgui.Resolve(null), null, minValue, maxValue);
             if (f == null)
+            {
                 return;
+            }
+
             minValue = Math.Clamp(Math.Min(f[0], f[1]), minLimit, maxLimit);
             maxValue = Math.Clamp(Math.Max(f[0], f[1]), minLimit, maxLimit);
         }
@@ -251,7 +265,7 @@ namespace UnityEditor
 
     public static class EditorGUIUtility
     {
-        static float _labelWidth;
+        private static float _labelWidth;
 
         public static float singleLineHeight => 18f;
 

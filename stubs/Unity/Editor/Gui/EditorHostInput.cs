@@ -31,11 +31,13 @@ namespace UnityEditor
         /// <summary>Text for the first enabled text, int, float, vector, color or object (asset path) field with that label.</summary>
         public static void QueueText(string label, string text) => Imgui.Queue.Add(new Imgui.Input { Label = label, Value = text });
 
-        /// <summary>An option (display text or index) for the first enabled popup with that label, a menu item of the
-        /// dropdown button with that label, or an element index of the reorderable list with that label.</summary>
+        /// <summary>
+        /// An option (display text or index) for the first enabled popup with that label, a menu item of the
+        /// dropdown button with that label, or an element index of the reorderable list with that label.
+        /// </summary>
         public static void QueuePick(string label, string option) => Imgui.Queue.Add(new Imgui.Input { Label = label, Value = option });
 
-        /// <summary>The answer to the next dialog or file panel: "ok", "cancel" ("alt" for three-button dialogs), or a path.</summary>
+        /// <summary>The answer to the next dialog or file panel: "ok", "cancel", or a path.</summary>
         public static void QueueAnswer(string answer) => Imgui.Answers.Add(answer);
 
         /// <summary>The windows open now, in the order they were opened.</summary>
@@ -52,15 +54,19 @@ namespace UnityEditor
             return left;
         }
 
-        /// <summary>Acting passes (silent; repeated while input is taken and more waits), then the printed pass.
-        /// Returns the queued inputs no control took (they are dropped).</summary>
+        /// <summary>
+        /// Acting passes (silent; repeated while input is taken and more waits), then the printed pass.
+        /// Returns the queued inputs no control took (they are dropped).
+        /// </summary>
         public static string[] Draw(Action onGui)
         {
             for (int pass = 0; pass < 10 && Imgui.Queue.Count > 0; pass++)
             {
                 int taken = Pass(onGui, false);
                 if (taken == 0)
+                {
                     break;
+                }
             }
             Pass(onGui, true);
             var left = Imgui.Queue.Select(i => i.ToString()).ToArray();
@@ -68,7 +74,7 @@ namespace UnityEditor
             return left;
         }
 
-        static int Pass(Action onGui, bool showing)
+        private static int Pass(Action onGui, bool showing)
         {
             Imgui.BeginPass(showing);
             try { onGui(); }
@@ -104,11 +110,15 @@ namespace UnityEditor
         public static void ReleaseEditors(IEnumerable<Editor> editors)
         {
             foreach (var editor in editors)
+            {
                 EditorMessages.Send(editor, "OnDisable");
+            }
         }
 
-        /// <summary>The inspector's editors for an object (one per component of a GameObject): each the closest [CustomEditor]
-        /// (child classes, fallbacks last) else the default inspector; each is sent OnEnable.</summary>
+        /// <summary>
+        /// The inspector's editors for an object (one per component of a GameObject): each the closest [CustomEditor]
+        /// (child classes, fallbacks last) else the default inspector; each is sent OnEnable.
+        /// </summary>
         public static List<Editor> CreateEditors(UnityEngine.Object target) =>
             (target is GameObject go ? go.GetComponents<Component>() : new[] { target }).Select(Editor.Create).ToList();
     }

@@ -23,8 +23,8 @@ namespace UnityEditorInternal
         public ReorderCallbackDelegate onReorderCallback;
         public SelectCallbackDelegate onSelectCallback;
 
-        const float ElementHeightDefault = 21f, HeaderHeight = 20f;
-        readonly bool _draggable, _displayHeader, _displayAdd, _displayRemove;
+        private const float ElementHeightDefault = 21f, HeaderHeight = 20f;
+        private readonly bool _draggable, _displayHeader, _displayAdd, _displayRemove;
 
         public ReorderableList(SerializedObject serializedObject, SerializedProperty elements, bool draggable, bool displayHeader, bool displayAddButton, bool displayRemoveButton)
         {
@@ -39,13 +39,16 @@ namespace UnityEditorInternal
         public int index { get; set; } = -1;
         public int count => serializedProperty.arraySize;
 
-        float ElementHeight(int i) => elementHeightCallback?.Invoke(i) ?? ElementHeightDefault;
+        private float ElementHeight(int i) => elementHeightCallback?.Invoke(i) ?? ElementHeightDefault;
 
         public void DoLayoutList()
         {
             float height = (_displayHeader ? HeaderHeight : 0f) + HeaderHeight;
             for (int i = 0; i < count; i++)
+            {
                 height += ElementHeight(i);
+            }
+
             DoList(Imgui.NextRect(height));
         }
 
@@ -59,9 +62,14 @@ namespace UnityEditorInternal
                 Imgui.LastLabel = null;
                 var header = new Rect(rect.x, y, rect.width, HeaderHeight);
                 if (drawHeaderCallback != null)
+                {
                     drawHeaderCallback(header);
+                }
                 else
+                {
                     Imgui.Label(name);
+                }
+
                 name = Imgui.LastLabel ?? name;
                 y += HeaderHeight;
             }
@@ -94,9 +102,14 @@ namespace UnityEditorInternal
                     Imgui.Prefix = null;
                     Imgui.Depth++;
                     if (drawElementCallback != null)
+                    {
                         drawElementCallback(element, i, i == index, false);
+                    }
                     else
+                    {
                         PropertyGui.Field(element, serializedProperty.GetArrayElementAtIndex(i), null, true);
+                    }
+
                     Imgui.Depth--;
                     y += h;
                 }
@@ -108,7 +121,9 @@ namespace UnityEditorInternal
                     if (Imgui.TakeClick("+"))
                     {
                         if (onAddCallback != null)
+                        {
                             onAddCallback(this);
+                        }
                         else
                         {
                             serializedProperty.arraySize++;
@@ -123,12 +138,16 @@ namespace UnityEditorInternal
                     if (Imgui.TakeClick("-"))
                     {
                         if (onRemoveCallback != null)
+                        {
                             onRemoveCallback(this);
+                        }
                         else
                         {
                             serializedProperty.DeleteArrayElementAtIndex(index);
                             if (index >= count)
+                            {
                                 index = count - 1;
+                            }
                         }
                     }
                     Imgui.EndDisabled();
