@@ -165,6 +165,19 @@ namespace Tests
         }
 
         [Fact]
+        public void PartModelImportDataSet_AddModelIsSaved_AndEntriesWithoutAModelRefreshAsMissing()
+        {
+            using var project = new EditorProject();
+            project.RunChecked("menu", EditorProject.MenuPath("CreatePartModelImportDataSet"), "inspect", ImportData, "click", "Add Model");
+            Assert.Contains("\"_id\": \"[new]\"", project.Read(ImportData));
+
+            // The resize validates the set: the saved entry and the one just added (no mesh list yet) have no model.
+            string output = project.RunChecked("inspect", ImportData, "click", "Add Model", "inspect", ImportData, "click", "Models", "type", "Size=3");
+            Assert.DoesNotContain("Error", output);
+            Assert.Equal(3, output.Split("Foldout ▸ [missing]").Length - 1);
+        }
+
+        [Fact]
         public void SortOrderOverride_IsCheckedOnTheFirstRefresh()
         {
             using var project = new EditorProject();

@@ -47,7 +47,7 @@ namespace Tests
         public void ModProjectSetupOnLoad_LogsErrorForOlderInstalledVersionAndNoteForNewerOne()
         {
             using var project = new EditorProject();
-            project.Write("Packages/manifest.json", "{\"dependencies\": {\"com.unity.ugui\": \"1.0.0\", \"com.unity.textmeshpro\": \"3.0.6\", "
+            project.Write("Packages/manifest.json", "{\"dependencies\": {\"com.unity.ugui\": \"1.0.0\", \"com.unity.textmeshpro\": \"3.2.0-pre.3\", "
                 + "\"com.unity.collections\": \"1.2.4\", \"com.unity.mathematics\": \"1.2.7\", \"com.unity.burst\": \"1.5.0\"}}");
 
             var output = project.Run("load");
@@ -55,6 +55,8 @@ namespace Tests
             Assert.Equal(0, project.ExitCode);
             Assert.Contains("Error: Package 'com.unity.burst@1.5.0' is currently installed but the required version is '1.6.6'. Updating to version 1.6.6 is recommended", output);
             Assert.Contains("Package 'com.unity.mathematics@1.2.7' is currently installed. The recommended version is '1.2.6'", output);
+            // A pre-release suffix is left out of the comparison.
+            Assert.Contains("Package 'com.unity.textmeshpro@3.2.0-pre.3' is currently installed. The recommended version is '3.0.6'", output);
             Assert.DoesNotContain("Installing", output);
             Assert.Equal("1.5.0", (string)Dependencies(project)["com.unity.burst"]);
         }

@@ -1,5 +1,3 @@
-using System;
-using System.Reflection;
 using UnityEditor;
 using UnityEngine;
 
@@ -66,26 +64,15 @@ namespace ModApi.Editor
         }
 
         /// <summary>
-        /// Writes the field through reflection rather than the SerializedProperty. It expects
-        /// propertyPath to name an array field declared on the target type. A length of 3 becomes
-        /// 4: slots 0..2 are copied and slot 3 gets a new default instance.
+        /// Grows the array or list through the SerializedProperty, so any element type, undo and
+        /// every selected object are served. A length of 3 becomes 4: Unity gives slot 3 a copy
+        /// of slot 2 (a default element when the list was empty).
         /// </summary>
         private static void ShowAddButton(SerializedProperty list)
         {
             if (GUILayout.Button(_addButtonContent, EditorStyles.miniButton, _addButtonWidth))
             {
-                var target = list.serializedObject.targetObject;
-                var field = target.GetType().GetField(list.propertyPath, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
-                var type = field.FieldType.GetElementType();
-                var oldArray = (Array)field.GetValue(target);
-                var newArray = Array.CreateInstance(type, oldArray.Length + 1);
-
-                newArray.SetValue(Activator.CreateInstance(type), oldArray.Length);
-                for (int i = 0; i < oldArray.Length; i++)
-                {
-                    newArray.SetValue(oldArray.GetValue(i), i);
-                }
-                field.SetValue(target, newArray);
+                list.arraySize += 1;
             }
         }
 

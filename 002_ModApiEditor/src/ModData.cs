@@ -106,7 +106,8 @@ namespace ModApi.Editor
                 ScriptableObject resourcesDatabase = AssetDatabase.LoadAssetAtPath<ScriptableObject>(assetPath);
                 SerializedObject serializedDatabase = new SerializedObject(resourcesDatabase);
                 // This lookup depends on the database type keeping a serialized field named
-                // 'entries'.
+                // 'entries'. Starting a mod puts a help file in each database's folder, so a
+                // database with one entry holds none of the mod's own resources.
                 int arraySize = serializedDatabase.FindProperty("entries").arraySize;
                 if (arraySize > 1)
                 {

@@ -128,7 +128,7 @@ namespace Dorteria.ModTools.Editor
                                     _packagesPendingAction.Add((existingPackage.name, existingPackage.version, PackageType.Prohibited));
                                     Debug.Log($"Package '{existingPackage.name}@{existingPackage.version}' needs to be removed.");
                                 }
-                                else if (new Version(existingPackage.version) < new Version(package.version))
+                                else if (new Version(existingPackage.version.Split('-')[0]) < new Version(package.version))
                                 {
                                     Debug.LogError($"Package '{existingPackage.name}@{existingPackage.version}' is currently installed but the required version is '{package.version}'. Updating to version {package.version} is recommended");
                                 }
@@ -153,6 +153,10 @@ namespace Dorteria.ModTools.Editor
             {
                 if (_packageRequest.IsCompleted)
                 {
+                    // The console is cleared after each finished add or remove, before its result
+                    // is logged.
+                    ClearLog();
+
                     // Only add and remove requests are ever started here. Any other request type
                     // throws inside the editor update callback.
                     var isAddRequest = _packageRequest is AddRequest ? true :
@@ -174,9 +178,6 @@ namespace Dorteria.ModTools.Editor
                     // action.
                     _packageRequestId = null;
                     _packageRequest = null;
-                    // The console is cleared after each finished add or remove, including the
-                    // messages logged just before.
-                    ClearLog();
                 }
             }
             else if (_packagesPendingAction.Count > 0)

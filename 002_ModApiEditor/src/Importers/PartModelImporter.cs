@@ -108,7 +108,7 @@ namespace ModApi.Editor.Importers
 
                 // Non-collider meshes get their subpart data written into uv0.w and are merged
                 // into one submesh.
-                if (!((bool?)isCollider ?? false))
+                if (!((bool?)partMeshData.Attribute("isCollider") ?? false))
                 {
                     int subpartId = (int?)partMeshData.Attribute("subpartId") ?? 0;
                     // A missing submeshMap gives an empty map, so each submesh uses its own index.

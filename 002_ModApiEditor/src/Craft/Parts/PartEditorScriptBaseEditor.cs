@@ -116,9 +116,9 @@ namespace ModApi.Editor.Craft.Parts
 					Type dataType = iterator.serializedObject.targetObject.GetType().GetField(dataPath, FieldFlags).FieldType;
 					index = 0;
 					// This steps into the first child. NextVisible(false) below then moves across
-					// siblings until the path leaves the "Data" prefix.
-					iterator.NextVisible(true);
-					while (iterator.propertyPath.StartsWith(dataPath, StringComparison.Ordinal))
+					// siblings until the path leaves the "Data" prefix or the properties end.
+					bool more = iterator.NextVisible(true);
+					while (more && iterator.propertyPath.StartsWith(dataPath, StringComparison.Ordinal))
 					{
 						string fieldName = iterator.propertyPath.Substring(dataPath.Length + 1);
 						System.Reflection.FieldInfo field = dataType.GetField(fieldName, FieldFlags);
@@ -141,7 +141,7 @@ namespace ModApi.Editor.Craft.Parts
 						}
 
 						index++;
-						iterator.NextVisible(false);
+						more = iterator.NextVisible(false);
 					}
 
 					break;

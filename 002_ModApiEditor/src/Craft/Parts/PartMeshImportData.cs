@@ -139,16 +139,16 @@ namespace ModApi.Editor.Craft.Parts
                 List<int> orderOverrides = sortOrderOverride.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries)
                     .Select(x => int.Parse(x.Trim())).ToList();
 
-                // The number of distinct indices must equal the submesh count, and no index may
-                // reach it.
-                if (orderOverrides.Distinct().Count() != submeshCount)
+                // Each index must appear once, the count must equal the submesh count, and every
+                // index must lie below it.
+                if (orderOverrides.Count != submeshCount || orderOverrides.Distinct().Count() != submeshCount)
                 {
                     Debug.LogError("The number of submeshes does not match the number of indices found in the sort order override setting '"
                         + sortOrderOverride + "'. Mesh: " + (_mesh?.name ?? "unknown"));
                     return string.Empty;
                 }
 
-                if (orderOverrides.Any(x => x >= submeshCount))
+                if (orderOverrides.Any(x => x < 0 || x >= submeshCount))
                 {
                     Debug.LogError("One or more of the submesh indices in the sort order override setting '"
                         + sortOrderOverride + "' is out of bounds. Mesh: " + (_mesh?.name ?? "unknown"));

@@ -155,7 +155,7 @@ namespace ModApi.Editor.Craft.Parts
                 // With no model importer, the model and its meshes are cleared.
                 _model = null;
                 _id = "[missing]";
-                _meshes.Clear();
+                _meshes?.Clear();
                 return;
             }
 

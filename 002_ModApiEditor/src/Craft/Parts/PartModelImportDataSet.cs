@@ -22,6 +22,11 @@ namespace ModApi.Editor.Craft.Parts
 
         public void Apply()
         {
+            if (Models == null)
+            {
+                return;
+            }
+
             foreach (var model in Models)
             {
                 model.Apply();
@@ -48,11 +53,11 @@ namespace ModApi.Editor.Craft.Parts
                     }
                     return (x.Model.name ?? string.Empty).CompareTo(y.Model.name ?? string.Empty);
                 });
-            }
 
-            foreach (var model in Models)
-            {
-                model.Refresh();
+                foreach (var model in Models)
+                {
+                    model.Refresh();
+                }
             }
         }
 

@@ -39,6 +39,7 @@ namespace ModApi.Editor.Craft.Parts
                     dataSet.Models = new List<PartModelImportData>();
                 }
                 // The new entry has no model until one is assigned, and Refresh sorts it last.
+                Undo.RecordObject(dataSet, "Add Model");
                 dataSet.Models.Add(new PartModelImportData());
             }
 

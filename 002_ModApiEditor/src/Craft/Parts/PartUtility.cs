@@ -523,9 +523,7 @@ namespace ModApi.Editor.Craft.Parts
             // Pixels are copied index for index with no resampling.
             const int width = 1024;
             const int height = 1024;
-            var texture = new Texture2D(width, height, TextureFormat.RGBA32, 0, true);
-
-            var pixels = new Color[texture.width * texture.height];
+            var pixels = new Color[width * height];
             // Each input is read as grayscale, since sourceChannel is null. Its value goes into
             // one target channel. Note that the blue input fills channel 1 (G) and the green input
             // fills channel 2 (B).
@@ -534,6 +532,9 @@ namespace ModApi.Editor.Craft.Parts
             CopyDetailTextureData(greenChannelTexturePath, null, pixels, 2, 0.5019608f /* Assume hi color channel texture does not specify a color for the detail map green channel */, width, height);
             CopyDetailTextureData(alphaChannelTexturePath, null, pixels, 3, 1.0f /* Assume alpha detail accent texture defaults to fully visible */, width, height);
 
+            // The texture is created once every input has been read, so a refused input leaves
+            // none behind.
+            var texture = new Texture2D(width, height, TextureFormat.RGBA32, 0, true);
             texture.SetPixels(pixels);
 
             byte[] bytes = texture.EncodeToPNG();
@@ -843,10 +844,10 @@ namespace ModApi.Editor.Craft.Parts
 
             try
             {
-                using (PartPrefabLoader partPrefab = new PartPrefabLoader(part, true))
+                using (PartPrefabLoader partPrefab = new PartPrefabLoader(part, false))
                 {
-                    // Validation loads contents without saving. Note that PartPrefabLoader is
-                    // still told to apply overrides on prefab instances.
+                    // Validation loads contents without saving, so overrides on prefab instances
+                    // are not applied.
                     ValidatePart(GetSavePartData(partPrefab.Prefab, partPrefab.PrefabPath));
                 }
             }
@@ -1504,7 +1505,7 @@ namespace ModApi.Editor.Craft.Parts
             {
                 if (string.IsNullOrWhiteSpace(prefabReference.PrefabPath))
                 {
-                    // An empty reference path is logged as an error, but validation still passes.
+                    result = false;
                     Debug.LogError("The prefab reference script does not specify the path to a stock part prefab.", prefabReference);
                 }
             }

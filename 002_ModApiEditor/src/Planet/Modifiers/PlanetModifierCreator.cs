@@ -95,7 +95,7 @@ namespace ModApi.Editor.Planet.Modifiers
             var fileInfo = new FileInfo(filePath);
 
             // Drops the extension, e.g. 'My Mod-2.cs' gives 'My Mod-2'.
-            string modifierName = fileInfo.Name.Remove(fileInfo.Name.LastIndexOf('.'));
+            string modifierName = Path.GetFileNameWithoutExtension(fileInfo.Name);
 
             // Only keep characters that are valid C# identifiers.
             modifierName = new string(modifierName.Select(c => char.IsLetterOrDigit(c) ? c : '_').ToArray());

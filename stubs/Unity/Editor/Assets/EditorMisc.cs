@@ -77,6 +77,9 @@ namespace UnityEditor
             EditorUtility.SetDirty(gameObject);
             return component;
         }
+
+        /// <summary>Marks the object changed, as recording it for undo does in Unity.</summary>
+        public static void RecordObject(Object objectToUndo, string name) => EditorUtility.SetDirty(objectToUndo);
     }
 
     /// <summary>The console (found by reflection by the editor code).</summary>

@@ -125,7 +125,8 @@ namespace ModApi.Editor.Planet.Modifiers.Materials
                         }
                     }
 
-                    // Use smaller labels for everything else,
+                    // Use smaller labels for everything else, until the items are drawn.
+                    float labelWidth = EditorGUIUtility.labelWidth;
                     EditorGUIUtility.labelWidth = 20;
 
                     // Draw the items.
@@ -183,7 +184,11 @@ namespace ModApi.Editor.Planet.Modifiers.Materials
                             EditorGUI.EndProperty();
                         }
                     }
+
+                    EditorGUIUtility.labelWidth = labelWidth;
                 }
+
+                EditorGUI.EndProperty();
             }
         }
     }

@@ -208,7 +208,7 @@ namespace ModApi.Editor.Planet.Modifiers.VertexData
         {
             // If `includeBaseClasses` is true, it doesn't grab private fields from base classes for some reason...
             // So in that case, we do another pass to grab base class fields separately
-            BindingFlags bindingFlags = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance;
+            BindingFlags bindingFlags = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.DeclaredOnly;
             foreach (FieldInfo field in type.GetFields(bindingFlags))
             {
                 // Private fields count only when marked SerializeField. Public and protected
