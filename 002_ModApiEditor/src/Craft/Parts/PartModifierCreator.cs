@@ -14,16 +14,14 @@ namespace ModApi.Editor.Craft.Parts
 
         public static PartModifierCreatorResult CreatePartModifier(string modifierName)
         {
-            bool isNullOrWhitespace = string.IsNullOrWhiteSpace(modifierName);
-            if (isNullOrWhitespace)
+            if (string.IsNullOrWhiteSpace(modifierName))
             {
                 Debug.LogError("Modifier name not specified.");
                 return null;
             }
 
             modifierName = new string(modifierName.Select(c => char.IsLetterOrDigit(c) ? c : '_').ToArray());
-            bool startsWithDigit = char.IsDigit(modifierName[0]);
-            if (startsWithDigit)
+            if (char.IsDigit(modifierName[0]))
             {
                 modifierName = "_" + modifierName;
             }
@@ -34,54 +32,47 @@ namespace ModApi.Editor.Craft.Parts
             string behaviourClassName = modifierName + "Script";
             FileInfo modifierBehaviourFile = new FileInfo(DefaultModifierDirectory + behaviourClassName + ".cs");
 
-            string editourScriptClassName = modifierName + "EditorScript";
-            FileInfo modifierEditorFile = new FileInfo(DefaultModifierEditorDirectory + editourScriptClassName + ".cs");
+            string editorScriptClassName = modifierName + "EditorScript";
+            FileInfo modifierEditorFile = new FileInfo(DefaultModifierEditorDirectory + editorScriptClassName + ".cs");
 
             string modifierId = modifierName;
 
-            bool isModProject = Project.IsEditorModProject;
-            if (isModProject)
+            if (Project.IsEditorModProject)
             {
                 var modData = AssetDatabase.LoadAssetAtPath<ModData>("Assets/ModData.asset");
-                bool hasModData = modData != null;
-                if (hasModData)
+                if (modData != null)
                 {
                     var modName = new string(modData.Name.Where(x => char.IsLetterOrDigit(x) || x == '.' || x == '-' || x == '_').ToArray());
                     modifierId = XmlConvert.EncodeLocalName(modName) + "." + modifierName;
                 }
             }
 
-            bool directoryShouldExist = !modifierFile.Directory.Exists;
-            if (directoryShouldExist)
+            if (!modifierFile.Directory.Exists)
             {
                 modifierFile.Directory.Create();
             }
 
-            bool modifierEditorDirectoryShouldExist = !modifierEditorFile.Directory.Exists;
-            if (modifierEditorDirectoryShouldExist)
+            if (!modifierEditorFile.Directory.Exists)
             {
                 modifierEditorFile.Directory.Create();
             }
 
-            bool modifierFileShouldNotExist = modifierFile.Exists;
             PartModifierCreatorResult result;
-            if (modifierFileShouldNotExist)
+            if (modifierFile.Exists)
             {
                 Debug.LogError("File '" + modifierFile.FullName + "' already exists. Unable to create modifier.");
                 result = null;
             }
             else
             {
-                bool modifierBehaviourFileShouldExist = modifierBehaviourFile.Exists;
-                if (modifierBehaviourFileShouldExist)
+                if (modifierBehaviourFile.Exists)
                 {
                     Debug.LogError("File '" + modifierBehaviourFile.FullName + "' already exists. Unable to create modifier.");
                     result = null;
                 }
                 else
                 {
-                    bool editorModifierFileShouldNotExist = modifierEditorFile.Exists;
-                    if (editorModifierFileShouldNotExist)
+                    if (modifierEditorFile.Exists)
                     {
                         Debug.LogError("File '" + modifierEditorFile.FullName + "' already exists. Unable to create modifier.");
                         result = null;
@@ -135,13 +126,13 @@ namespace Assets.Scripts.Craft.Parts.Modifiers.EditorScripts
     {
     }
 }
-#endif".Replace("#PartModifierScriptName#", editourScriptClassName).Replace("#PartModifierName#", modifierClassName);
+#endif".Replace("#PartModifierScriptName#", editorScriptClassName).Replace("#PartModifierName#", modifierClassName);
 
                         File.WriteAllText(modifierFile.FullName, modifierFileContents);
                         File.WriteAllText(modifierBehaviourFile.FullName, modifierBehaviourFileContents);
                         File.WriteAllText(modifierEditorFile.FullName, modifierEditorFileContents);
                         AssetDatabase.Refresh();
-                        result = new PartModifierCreatorResult(modifierClassName, editourScriptClassName, behaviourClassName);
+                        result = new PartModifierCreatorResult(modifierClassName, editorScriptClassName, behaviourClassName);
                     }
                 }
             }
