@@ -58,15 +58,15 @@ namespace ModApi.Editor
             assetPaths.AddRange(Data.Parts.SelectMany(x => GetPartAssetPaths(x)));
             assetPaths.AddRange(this.Data.PartCategories.Where(x => x != null).Select(x => AssetDatabase.GetAssetPath(x)));
 
-            var textureStyles = this.Data.PartTextureStyles
+            var texturePaths = this.Data.PartTextureStyles
                 .Where(x => x.DetailTexture != null)
                 .Select(x => AssetDatabase.GetAssetPath(x.DetailTexture));
-            assetPaths.AddRange(textureStyles);
+            assetPaths.AddRange(texturePaths);
 
-            textureStyles = this.Data.PartTextureStyles
+            texturePaths = this.Data.PartTextureStyles
                 .Where(x => x.NormalMapTexture != null)
                 .Select(x => AssetDatabase.GetAssetPath(x.NormalMapTexture));
-            assetPaths.AddRange(textureStyles);
+            assetPaths.AddRange(texturePaths);
 
             // The generated TextureStyles.xml is added only when at least one style exists.
             // UpdateManifestXml writes its path attribute under the same condition, so the two
@@ -160,7 +160,7 @@ namespace ModApi.Editor
                 this.UpdateTags();
                 this.CreateModObjectScript();
                 this.CreateModSettingsScript();
-                this.CreateDefaultScritableObjects();
+                this.CreateDefaultScriptableObjects();
                 this.CreateDefaultUIObjects();
                 this.CreatePropulsionDataXml();
 
@@ -392,7 +392,7 @@ namespace ModApi.Editor
             return default(T);
         }
 
-        private void CreateDefaultScritableObjects()
+        private void CreateDefaultScriptableObjects()
         {
             // Creating empty part manager.
             this.CreateAsset("Assets/Content/Craft/Parts/PartManager.asset", () => ScriptableObject.CreateInstance<PartManager>());
@@ -924,9 +924,9 @@ The UI resource database in this directory is used for overriding stock resource
 
         private void UpdateAlwaysIncludedShaders()
         {
-            GraphicsSettings tagManager =
+            GraphicsSettings graphicsSettings =
                 AssetDatabase.LoadAssetAtPath<GraphicsSettings>("ProjectSettings/GraphicsSettings.asset");
-            SerializedObject so = new SerializedObject(tagManager);
+            SerializedObject so = new SerializedObject(graphicsSettings);
             SerializedProperty sp = so.FindProperty("m_AlwaysIncludedShaders");
             // This empties the project's always-included shader list entirely, so no shaders are
             // forced into builds by this setting.

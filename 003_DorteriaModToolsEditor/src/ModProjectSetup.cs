@@ -184,17 +184,17 @@ namespace Dorteria.ModTools.Editor
             {
                 // Actions run in the same order as _packages, because the queue is filled in that
                 // order and taken from the front.
-                var packageToInstall = _packagesPendingAction[0];
+                var pendingPackage = _packagesPendingAction[0];
                 _packagesPendingAction.RemoveAt(0);
-                if (packageToInstall.type == PackageType.Required)
+                if (pendingPackage.type == PackageType.Required)
                 {
-                    _packageRequestId = $"{packageToInstall.name}@{packageToInstall.version}";
+                    _packageRequestId = $"{pendingPackage.name}@{pendingPackage.version}";
                     _packageRequest = Client.Add(_packageRequestId);
                     Debug.Log($"Installing package '{_packageRequestId}'");
                 }
-                else if (packageToInstall.type == PackageType.Prohibited)
+                else if (pendingPackage.type == PackageType.Prohibited)
                 {
-                    _packageRequestId = $"{packageToInstall.name}";
+                    _packageRequestId = $"{pendingPackage.name}";
                     _packageRequest = Client.Remove(_packageRequestId);
                     Debug.Log($"Removing package '{_packageRequestId}'");
                 }

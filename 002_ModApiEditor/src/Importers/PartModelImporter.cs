@@ -220,7 +220,7 @@ namespace ModApi.Editor.Importers
             mesh.GetUVs(1, centerUVs);
 
             var processedVertices = 0;
-            var skipedVertices = 0;
+            var skippedVertices = 0;
 
             if (centerUVs == null || centerUVs.Count == 0)
             {
@@ -242,7 +242,7 @@ namespace ModApi.Editor.Importers
                     // is.
                     if (i >= centerUVs.Count || centerUVs[i].x < 0)
                     {
-                        skipedVertices++;
+                        skippedVertices++;
                         continue;
                     }
 
@@ -262,7 +262,7 @@ namespace ModApi.Editor.Importers
 
             // This is also logged when an error above stopped processing, with both counts at
             // zero.
-            Debug.LogFormat("UpdateUVsWithQTerm finished. Processed {0} vertices and skipped {1} vertices.", processedVertices, skipedVertices);
+            Debug.LogFormat("UpdateUVsWithQTerm finished. Processed {0} vertices and skipped {1} vertices.", processedVertices, skippedVertices);
         }
 
         /// <summary>

@@ -40,7 +40,7 @@ namespace ModApi.Editor.Math
             EditorGUIUtility.labelWidth = 14f;
             // The width is shared equally between fields. For example, a 300-wide area for a
             // Vector3d gives 100 per field.
-            float labelWidth = rect.width / fieldCount;
+            float fieldWidth = rect.width / fieldCount;
             // Below 185 total width, the per-field labels are dropped to leave room for the
             // values.
             bool isCompact = rect.width < 185.0f;
@@ -62,7 +62,7 @@ namespace ModApi.Editor.Math
                     EditorGUI.EndProperty();
 
                     // Advance the rect over for the next field.
-                    rect.x += labelWidth;
+                    rect.x += fieldWidth;
                 }
             }
         }

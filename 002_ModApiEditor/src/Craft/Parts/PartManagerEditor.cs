@@ -198,16 +198,16 @@ namespace ModApi.Editor.Craft.Parts
                 EditorGUI.BeginDisabledGroup(_popupClonePartIndex == 0 || string.IsNullOrWhiteSpace(_clonePartId));
                 if (GUILayout.Button("Clone Part", GUILayout.Width(120.0f)))
                 {
-                    (string _partTypeId, string _partId) = _popupClonePartIds[_popupClonePartIndex];
+                    (string partTypeId, string partId)   = _popupClonePartIds[_popupClonePartIndex];
                     string newPartId                     = _clonePartId;
                     // The XML is fetched now, while the selected index is still valid, because the
                     // index is reset before the deferred clone runs.
-                    XElement xml                         = StockPartData.GetPartXmlByPartTypeId(_partTypeId);
+                    XElement xml                         = StockPartData.GetPartXmlByPartTypeId(partTypeId);
 
                     _clonePartId                        = string.Empty;
                     _popupClonePartIndex                = 0;
                     GUI.FocusControl(null);
-                    EditorApplication.delayCall += () => PartUtility.ClonePart(xml, _partId, newPartId);
+                    EditorApplication.delayCall += () => PartUtility.ClonePart(xml, partId, newPartId);
                 }
                 EditorGUI.EndDisabledGroup();
 
@@ -253,7 +253,7 @@ namespace ModApi.Editor.Craft.Parts
         private string _clonePartId;
         private int _popupClonePartIndex;
         private string[] _popupClonePartDisplayNames;
-        private List<(string _partTypeId, string _partId)> _popupClonePartIds;
+        private List<(string partTypeId, string partId)> _popupClonePartIds;
 
         #endregion
 
@@ -324,16 +324,16 @@ namespace ModApi.Editor.Craft.Parts
             _popupClonePartIndex    = 0;
             _clonePartId            = string.Empty;
 
-            _popupClonePartIds              = new List<(string _partTypeId, string _partId)>();
+            _popupClonePartIds              = new List<(string partTypeId, string partId)>();
             // Slot 0 is a placeholder so the popup starts on "--Select Part--" and the real parts
             // begin at index 1.
             _popupClonePartIds.Add((null, null));
 
-            foreach ((string _partTypeId, string displayName, XElement xml) in StockPartData.GetPartTypes())
+            foreach ((string partTypeId, string displayName, XElement xml) in StockPartData.GetPartTypes())
             {
-                foreach (string _partId in StockPartData.GetDesignerParts(_partTypeId))
+                foreach (string partId in StockPartData.GetDesignerParts(partTypeId))
                 {
-                    _popupClonePartIds.Add((_partTypeId, _partId));
+                    _popupClonePartIds.Add((partTypeId, partId));
                 }
             }
 
@@ -341,8 +341,8 @@ namespace ModApi.Editor.Craft.Parts
             // in both lists names the same stock part.
             _popupClonePartDisplayNames = _popupClonePartIds.Select(x =>                                        
             {
-                if (x._partTypeId == null) return "--Select Part--";
-                return $"{x._partTypeId} - {x._partId}";
+                if (x.partTypeId == null) return "--Select Part--";
+                return $"{x.partTypeId} - {x.partId}";
             }).ToArray();
         }
 

@@ -32,29 +32,29 @@ namespace ModApi.Editor.Craft.Parts
             using (new EditorGUI.IndentLevelScope(EditorGUI.indentLevel))
             {
                 r.y += h;
-                SerializedProperty propertyToDrawer = property.FindPropertyRelative("_isCollider");
+                SerializedProperty propertyToDraw = property.FindPropertyRelative("_isCollider");
                 // BeginProperty and EndProperty give the field prefab-override and multi-object
                 // editing handling.
-                label = EditorGUI.BeginProperty(r, new GUIContent(propertyToDrawer.displayName, propertyToDrawer.tooltip), propertyToDrawer);
-                EditorGUI.PropertyField(r, propertyToDrawer, label);
+                label = EditorGUI.BeginProperty(r, new GUIContent(propertyToDraw.displayName, propertyToDraw.tooltip), propertyToDraw);
+                EditorGUI.PropertyField(r, propertyToDraw, label);
                 EditorGUI.EndProperty();
                 // Stopping here keeps the drawn rows equal to the 2-row height given for
                 // colliders.
-                if (propertyToDrawer.boolValue)
+                if (propertyToDraw.boolValue)
                 {
                     return;
                 }
 
                 r.y += h;
-                propertyToDrawer = property.FindPropertyRelative("_antiDistortion");
-                label = EditorGUI.BeginProperty(r, new GUIContent(propertyToDrawer.displayName, propertyToDrawer.tooltip), propertyToDrawer);
-                EditorGUI.PropertyField(r, propertyToDrawer, label);
+                propertyToDraw = property.FindPropertyRelative("_antiDistortion");
+                label = EditorGUI.BeginProperty(r, new GUIContent(propertyToDraw.displayName, propertyToDraw.tooltip), propertyToDraw);
+                EditorGUI.PropertyField(r, propertyToDraw, label);
                 EditorGUI.EndProperty();
 
                 r.y += h;
-                propertyToDrawer = property.FindPropertyRelative("_subpartId");
-                label = EditorGUI.BeginProperty(r, new GUIContent(propertyToDrawer.displayName, propertyToDrawer.tooltip), propertyToDrawer);
-                EditorGUI.PropertyField(r, propertyToDrawer, label);
+                propertyToDraw = property.FindPropertyRelative("_subpartId");
+                label = EditorGUI.BeginProperty(r, new GUIContent(propertyToDraw.displayName, propertyToDraw.tooltip), propertyToDraw);
+                EditorGUI.PropertyField(r, propertyToDraw, label);
                 EditorGUI.EndProperty();
 
                 var submeshMapArrayProperty = property.FindPropertyRelative("_submeshMap");
@@ -70,9 +70,9 @@ namespace ModApi.Editor.Craft.Parts
                 }
 
                 r.y += h;
-                propertyToDrawer = property.FindPropertyRelative("_sortOrderOverride");
-                label = EditorGUI.BeginProperty(r, new GUIContent(propertyToDrawer.displayName, propertyToDrawer.tooltip), propertyToDrawer);
-                EditorGUI.PropertyField(r, propertyToDrawer, label);
+                propertyToDraw = property.FindPropertyRelative("_sortOrderOverride");
+                label = EditorGUI.BeginProperty(r, new GUIContent(propertyToDraw.displayName, propertyToDraw.tooltip), propertyToDraw);
+                EditorGUI.PropertyField(r, propertyToDraw, label);
                 EditorGUI.EndProperty();
             }
         }

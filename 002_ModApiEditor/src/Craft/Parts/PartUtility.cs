@@ -309,21 +309,21 @@ namespace ModApi.Editor.Craft.Parts
                     // Each matched designer modifier is removed from the pool. Two part type
                     // modifiers with the same element name therefore pair with two different
                     // designer elements, and leftovers are handled afterwards.
-                    var partModifierXml = stockPartModifiers.FirstOrDefault(x => x.Name.LocalName == modifierXml.Name.LocalName);
+                    var designerPartModifierXml = stockPartModifiers.FirstOrDefault(x => x.Name.LocalName == modifierXml.Name.LocalName);
 
                     // If we couldn't find a designer part modifier, skip this modifier to not persist old modifiers
                     // that have since been deleted.
-                    if (dpXml != null && partModifierXml == null)
+                    if (dpXml != null && designerPartModifierXml == null)
                     {
                         continue;
                     }
 
-                    if (partModifierXml != null)
+                    if (designerPartModifierXml != null)
                     {
-                        stockPartModifiers.Remove(partModifierXml);
+                        stockPartModifiers.Remove(designerPartModifierXml);
                     }
 
-                    modifiers.Add(PartModifierData.CreateForEditor(modifierXml, partModifierXml));
+                    modifiers.Add(PartModifierData.CreateForEditor(modifierXml, designerPartModifierXml));
                 }
 
                 // Handle instances of designer part modifiers without a part type modifier.

@@ -95,16 +95,16 @@ namespace ModApi.Editor.Craft.Parts
 
         public static List<(string id, string name)> GetPartStyles(string partTypeId, int subpartIndex)
         {
-            var subpartXml = PartXml.Elements("Parts")
+            var partTypeXml = PartXml.Elements("Parts")
                 .Elements("Part")
                 .Elements("PartType")
                 .FirstOrDefault(x => partTypeId == (string)x.Attribute("id"));
-            if (subpartXml == null)
+            if (partTypeXml == null)
             {
                 return new List<(string id, string name)>(0);
             }
 
-            return subpartXml.Parent
+            return partTypeXml.Parent
                 .Elements("PartStyles")
                 .Elements("SubpartStyles")
                 .Where(x => subpartIndex == (int)x.Attribute("subpartIndex"))

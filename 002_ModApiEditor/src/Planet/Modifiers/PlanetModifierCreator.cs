@@ -44,7 +44,7 @@ namespace ModApi.Editor.Planet.Modifiers
     /// <summary>
     /// TODO
     /// </summary>
-    [PlanetModifierTypeId(""#PartModifierId#"")]
+    [PlanetModifierTypeId(""#PlanetModifierId#"")]
     public class #PlanetModifierName# : ModApi.Planet.Modifiers.VertexData.VertexDataCommonPassPlanetModifier
     {
         /// <summary>
@@ -140,7 +140,7 @@ namespace ModApi.Editor.Planet.Modifiers
 
             // The sanitized name contains no '#', so later Replace calls cannot match text
             // inserted by earlier ones.
-            string output = template.Replace("#PlanetModifierName#", modifierName).Replace("#PartModifierId#", id).Replace("#Namespace#", @namespace);
+            string output = template.Replace("#PlanetModifierName#", modifierName).Replace("#PlanetModifierId#", id).Replace("#Namespace#", @namespace);
 
             File.WriteAllText(fileInfo.FullName, output);
 

@@ -54,7 +54,7 @@ namespace ModApi.Editor.Planet.Modifiers.Materials
             bool isExtraDataUVz = property.serializedObject.targetObject.GetType() == typeof(WaterMaterialModifier);
             // Only exact WaterMaterialModifier targets get the two extra columns; subclasses
             // don't. Both flags always hold the same value.
-            bool is5 = isExtraDataUVz;
+            bool hasExtraData = isExtraDataUVz;
 
             // Now, indent and draw for real, starting with the three leading fields.
             using (new EditorGUI.IndentLevelScope(EditorGUI.indentLevel))
@@ -111,7 +111,7 @@ namespace ModApi.Editor.Planet.Modifiers.Materials
                     // each element below.
                     EditorGUI.LabelField(new Rect(labelPosition.x + 85, labelPosition.y, 60, height), "Strength");
 
-                    if (is5)
+                    if (hasExtraData)
                     {
                         if (isExtraDataUVz)
                         {
@@ -165,7 +165,7 @@ namespace ModApi.Editor.Planet.Modifiers.Materials
                         EditorGUI.EndProperty();
 
                         // Advance the element over if we've got extra data to show.
-                        if (is5)
+                        if (hasExtraData)
                         {
                             // Draw the third property.
                             arrayProperty.NextVisible(true);

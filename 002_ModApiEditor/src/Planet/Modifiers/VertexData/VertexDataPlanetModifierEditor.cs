@@ -336,7 +336,7 @@ namespace ModApi.Editor.Planet.Modifiers.VertexData
             {
                 // The new modifier becomes a sibling of this modifier's GameObject, under the same
                 // parent.
-                Transform parent = ((VertexDataPlanetModifier)this.target).transform;
+                Transform modifierTransform = ((VertexDataPlanetModifier)this.target).transform;
 
                 Type modifierType = _modifierTypes[selectedIndex];
                 GameObject gameObject = new GameObject(modifierType.Name);
@@ -352,11 +352,11 @@ namespace ModApi.Editor.Planet.Modifiers.VertexData
 
                 // Passing false keeps the new object's default local transform. If this modifier
                 // has no parent, the new object becomes a scene root.
-                gameObject.transform.SetParent(parent.parent, false);
+                gameObject.transform.SetParent(modifierTransform.parent, false);
                 // This must come after SetParent, because the sibling index is relative to the new
                 // parent. For example, with this modifier at index 3, "after" puts the new one at
                 // 4, while "before" puts it at 3 and moves this one to 4.
-                gameObject.transform.SetSiblingIndex(parent.GetSiblingIndex() + siblingIndexOffset);
+                gameObject.transform.SetSiblingIndex(modifierTransform.GetSiblingIndex() + siblingIndexOffset);
             }
             EditorGUILayout.EndHorizontal();
         }
