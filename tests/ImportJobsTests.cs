@@ -10,7 +10,7 @@ using Xunit;
 namespace Tests
 {
     /// <summary>
-    /// Issue 11: the asset postprocessors (generated part XML, part model import, texture import settings), the part
+    /// The asset postprocessors (generated part XML, part model import, texture import settings), the part
     /// model import data inspector and drawer, and the detail texture builder window, run in the example editor host.
     /// </summary>
     public class ImportJobsTests

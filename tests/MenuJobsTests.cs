@@ -7,7 +7,7 @@ using Xunit;
 namespace Tests
 {
     /// <summary>
-    /// The mod project setup on load and the menu items (issue 8), run through the example editor host.
+    /// The mod project setup on load and the menu items, run through the example editor host.
     /// </summary>
     public class MenuJobsTests
     {

@@ -250,7 +250,7 @@ namespace UnityEditor
             Object main = existing?.Main != null && existing.Main.GetType() == type ? existing.Main : New(type);
             main.name = name;
             AssetDatabase.Entry e = existing?.Main == main ? existing : Register(path, main);
-            var subs = (j["subAssets"] as JsonArray)?.OfType<JsonObject>().Select(s => (s, FindType(s))).Where(x => x.Item2 != null).Select(x => (x.s, o: New(x.Item2))).ToList();
+            var subs = (j["subAssets"] as JsonArray)?.OfType<JsonObject>().Select(s => (s, type: FindType(s))).Where(x => x.type != null).Select(x => (x.s, o: New(x.type))).ToList();
             foreach ((JsonObject s, Object o) in subs ?? new List<(JsonObject, Object)>())
             {
                 o.name = (string)s["name"];

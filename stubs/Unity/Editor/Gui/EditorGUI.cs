@@ -190,25 +190,25 @@ namespace UnityEditor
 
         public static void LabelField(string label, params GUILayoutOption[] options) => LabelField(new GUIContent(label), options);
         public static void LabelField(GUIContent label, GUIStyle style, params GUILayoutOption[] options) => LabelField(label, options);
-        public static void LabelField(GUIContent label, params GUILayoutOption[] options) => EditorGUI.LabelField(Imgui.NextRect(18f, options), label.text);
+        public static void LabelField(GUIContent label, params GUILayoutOption[] options) => EditorGUI.LabelField(Imgui.NextRect(EditorGUIUtility.singleLineHeight, options), label.text);
         public static void LabelField(string label, string label2, params GUILayoutOption[] options) =>
-            EditorGUI.LabelField(Imgui.NextRect(18f, options), new GUIContent(label), new GUIContent(label2));
+            EditorGUI.LabelField(Imgui.NextRect(EditorGUIUtility.singleLineHeight, options), new GUIContent(label), new GUIContent(label2));
 
-        public static void PrefixLabel(GUIContent label) => EditorGUI.PrefixLabel(Imgui.NextRect(18f), label);
+        public static void PrefixLabel(GUIContent label) => EditorGUI.PrefixLabel(Imgui.NextRect(EditorGUIUtility.singleLineHeight), label);
 
         public static string TextField(string label, string text, params GUILayoutOption[] options) => TextField(new GUIContent(label), text, options);
 
         /// <summary>Prints "[Text] label: text"; returns the queued text for label, else text.</summary>
         public static string TextField(GUIContent label, string text, params GUILayoutOption[] options)
         {
-            Imgui.NextRect(18f, options);
+            Imgui.NextRect(EditorGUIUtility.singleLineHeight, options);
             return Controls.Text(Imgui.Resolve(label.text), text);
         }
 
         /// <summary>An unlabeled popup answers to the label drawn before it (or the heading), and to its selected option's text.</summary>
         public static int Popup(int selectedIndex, string[] displayedOptions, params GUILayoutOption[] options)
         {
-            Imgui.NextRect(18f, options);
+            Imgui.NextRect(EditorGUIUtility.singleLineHeight, options);
             string key = selectedIndex >= 0 && selectedIndex < (displayedOptions?.Length ?? 0) ? displayedOptions[selectedIndex] : null;
             return Controls.Popup(Imgui.Resolve(""), selectedIndex, displayedOptions, key);
         }
@@ -218,7 +218,7 @@ namespace UnityEditor
 
         public static int Popup(string label, int selectedIndex, string[] displayedOptions, params GUILayoutOption[] options)
         {
-            Imgui.NextRect(18f, options);
+            Imgui.NextRect(EditorGUIUtility.singleLineHeight, options);
             return Controls.Popup(Imgui.Resolve(label), selectedIndex, displayedOptions);
         }
 
@@ -226,14 +226,14 @@ namespace UnityEditor
 
         public static bool Foldout(bool foldout, string content, bool toggleOnLabelClick)
         {
-            Imgui.NextRect(18f);
+            Imgui.NextRect(EditorGUIUtility.singleLineHeight);
             return Controls.Foldout(Imgui.Resolve(content), foldout);
         }
 
         /// <summary>Prints "[Dropdown] label"; true for a queued click on label, or a queued pick "label=item" (for the GenericMenu shown next).</summary>
         public static bool DropdownButton(GUIContent content, FocusType focusType, params GUILayoutOption[] options)
         {
-            Imgui.NextRect(18f, options);
+            Imgui.NextRect(EditorGUIUtility.singleLineHeight, options);
             Imgui.Line("[Dropdown] " + content.text);
             Imgui.LastDropdown = content.text;
             return Imgui.TakeClick(content.text) || Imgui.Pending(false, content.text);
@@ -241,7 +241,7 @@ namespace UnityEditor
 
         public static UnityEngine.Object ObjectField(GUIContent label, UnityEngine.Object obj, Type objType, bool allowSceneObjects, params GUILayoutOption[] options)
         {
-            Imgui.NextRect(18f, options);
+            Imgui.NextRect(EditorGUIUtility.singleLineHeight, options);
             return Controls.Object(Imgui.Resolve(label.text), obj, objType);
         }
 

@@ -39,17 +39,17 @@ namespace UnityEditor
         private static readonly List<(Type target, bool children, Type drawer)> Drawers = new List<(Type, bool, Type)>();
         private static readonly Dictionary<(Type, FieldInfo, Attribute), PropertyDrawer> Instances = new Dictionary<(Type, FieldInfo, Attribute), PropertyDrawer>();
         private static readonly HashSet<(UnityEngine.Object, string)> Drawing = new HashSet<(UnityEngine.Object, string)>();
-        private static int _assemblies;
+        private static int _assemblyCount;
 
         /// <summary>All loaded types (types that fail to load are left out).</summary>
         internal static IEnumerable<Type> AllTypes() => AppDomain.CurrentDomain.GetAssemblies().Where(a => !a.IsDynamic).SelectMany(ScriptableObject.SafeTypes);
 
         private static Type DrawerType(Type type)
         {
-            var assemblies = AppDomain.CurrentDomain.GetAssemblies().Length;
-            if (assemblies != _assemblies)
+            var assemblyCount = AppDomain.CurrentDomain.GetAssemblies().Length;
+            if (assemblyCount != _assemblyCount)
             {
-                _assemblies = assemblies;
+                _assemblyCount = assemblyCount;
                 Drawers.Clear();
                 foreach (var t in AllTypes().Where(t => typeof(PropertyDrawer).IsAssignableFrom(t) && !t.IsAbstract))
                 {
